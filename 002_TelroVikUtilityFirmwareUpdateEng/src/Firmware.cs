@@ -36,8 +36,8 @@ namespace TelroVik.Utility.FirmwareUpdateEngine
     {
         
         /// <summary>
-        /// Both start at the same address. code_addr moves forward 512 per block written, so a
-        /// second Update on this instance continues from where the last one ended.
+        /// Both start at the same address. code_addr moves forward 512 per block written; each
+        /// Update starts it again at base_addr.
         /// </summary>
         private uint base_addr = 0x900000;
         private uint code_addr = 0x900000;
@@ -61,6 +61,7 @@ namespace TelroVik.Utility.FirmwareUpdateEngine
         public bool Update(string flashFile, int baudrate)
         {
             this.baudrate = baudrate;
+            code_addr = base_addr;
             this.RaiseProgress(0);
             //Based First Section:Download the ER7100 SRAM Algorithm...  1%~20%
             if (!UpdateSRAM()) return false; // 第一階段更新到sram

@@ -95,7 +95,7 @@ namespace TelroVik.UI.Controls
                     UpdateView();
                 }
             }
-            else if (GlobalType.DataType == DataType.Bin)
+            else if (GlobalType.DataType == DataType.Binary)
             {
                 if (e.Data is PositionInformation)
                 {

@@ -197,7 +197,9 @@ namespace TelroVik.UI.Controls
         {
             using (XmlWriter writer = XmlWriter.Create(file))
             {
+                writer.WriteStartElement("Properties");
                 SaveProperties(writer);
+                writer.WriteEndElement();
             }
 
         }
@@ -220,8 +222,8 @@ namespace TelroVik.UI.Controls
 
         protected virtual void SaveProperties(XmlWriter writer)
         {
-            // No wrapper element is written here, so the caller's writer must already be inside
-            // one for LoadProperties to read the file back.
+            // Writes only the content; SaveProperties(string file) encloses it in the wrapper
+            // element that LoadProperties reads.
             writer.WriteStartElement("ClassName");
             writer.WriteValue(this.GetType().Name);
             writer.WriteEndElement();

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using TelroVik.Utility.Global;
-using TelroVik.Utility.Parser.Ast;
 using TelroVik.Utility.Arithmetic;
 using System.Collections;
 

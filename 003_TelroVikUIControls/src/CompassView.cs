@@ -69,7 +69,7 @@ namespace TelroVik.UI.Controls
                     }
                 }
             }
-            else if(GlobalType.DataType == DataType.Bin)
+            else if(GlobalType.DataType == DataType.Binary)
             {
                 if(e.Data is PositionInformation)
                 {

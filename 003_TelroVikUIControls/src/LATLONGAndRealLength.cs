@@ -341,28 +341,27 @@ namespace TelroVik.UI.Controls
                 needAdd = 5 - str.Length;
                 for (off = 0; off < needAdd; off++)
                 {
-                    str = str + "0";
+                    str = "0" + str;
                 }
             }
 
 			// 将.移动到正确的位置
 			str = str.Insert(str.Length - 5, ".");
 
-			// 如果是小于1度的，在前面补0
 			int pos = str.IndexOf('.');
             string s1 = str.Substring(0, pos);
 			
-			// Empty integer part means the value was below 1. Latitude gets 4 leading zeros and
-			// longitude 5, so ".5" becomes "0000.5" or "00000.5".
-			if (string.IsNullOrEmpty(s1))
+			// The whole part gets leading zeros to 4 digits (ddmm) for latitude and 5 (dddmm) for
+			// longitude, so 512.5 becomes "0512.50000" or "00512.50000".
+			if (s1.Length < 5)
             {
 				if (lat)
 				{
-					str = str.Insert(0, "0000");
+					str = str.PadLeft(10, '0');
 				}
 				else
 				{
-					str = str.Insert(0, "00000");
+					str = str.PadLeft(11, '0');
 				}
             }
 

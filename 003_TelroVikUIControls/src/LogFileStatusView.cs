@@ -61,9 +61,9 @@ namespace TelroVik.UI.Controls
                 }
                 _pathName = value;
                 filenameLabel.Text = Properties.Resources.FileName + value;
-                // The path must start with a drive root such as "C:\". Its first three characters
-                // name the drive whose free space is shown.
-                _driveInfo = new DriveInfo(value.Substring(0, 3));
+                // The root of the path ("C:\" on Windows, "/" under Mono) names the drive whose
+                // free space is shown.
+                _driveInfo = new DriveInfo(Path.GetPathRoot(value));
             }
         }
 

@@ -289,7 +289,7 @@ namespace TelroVik.UI.Controls
                             if (navResponser.ResponserType == ResponserType.ACK)
                                 colorSelect = colorForACK;
 
-                            if (navResponser.ResponserType == ResponserType.NAK)
+                            if (navResponser.ResponserType == ResponserType.NACK)
                                 colorSelect = colorForNAK;
 
                             textBox.ScrollToCaret();

@@ -242,7 +242,7 @@ namespace TelroVik.UI.Controls
             // The event is raised only when at least one listener is attached.
             if (playbackStatusEvent != null)
             {
-                playbackStatusEvent(this, new PlaybackStatusEventArgs(PlaybackStatus.Play));
+                playbackStatusEvent(this, new PlaybackStatusEventArgs(PlaybackStatus.Start));
             }
 
         }
@@ -337,6 +337,9 @@ namespace TelroVik.UI.Controls
 
         private void trackProgress_ValueChanged(object sender, EventArgs e)
         {
+            // UpdateView never sets the slider past _percent, so only a drag ahead seeks.
+            if (GlobalType.IOType == IOType.File && _playBack != null && _playBack.IsPlaying && trackProgress.Value > _percent)
+                _playBack.SeekValue = trackProgress.Value;
         }
 
         #endregion

@@ -53,10 +53,8 @@ namespace TelroVik.UI.Controls
             for (int i = beginPan; i <= beginPan + maxPan; i++)
             {
                 ChatViewPointInfo info = null;
-                // Samples are read at i + 1, so the sample at index 0 is never plotted and sample
-                // i + 1 is drawn at the x position of slot i.
-                if (pointInfoList.Count > i + 1 && i >= 0)
-                 info  = pointInfoList[i+1];
+                if (pointInfoList.Count > i && i >= 0)
+                 info  = pointInfoList[i];
                     
                 int posX = this.AutoScrollPosition.X + i * panWidth;
                 // index starts at beginPan and moves with i, so a dashed time gridline with its

@@ -616,11 +616,10 @@ namespace TelroVik.UI.Controls
                                 List<Point> pList = new List<Point>();
                                 for (int i = 0; i < list.Count; i++)
                                 {
-                                    // Once the first stored point of a track has an angle above
-                                    // zero, every point is added. If that first point is at az 0
-                                    // and el 0, as AddPoint stores negative angles, nothing is
-                                    // added and no track is drawn.
-                                    if (pList.Count > 0 || list[0].az > 0 || list[0].el > 0)
+                                    // Leading points at az 0 and el 0, as AddPoint stores
+                                    // negative angles, are skipped; from the first point with an
+                                    // angle above zero on, every point is added.
+                                    if (pList.Count > 0 || list[i].az > 0 || list[i].el > 0)
                                     {
                                         pList.Add(this.AzEl2Point(list[i].az, list[i].el, rect));
                                     }
@@ -702,7 +701,7 @@ namespace TelroVik.UI.Controls
                         }
                     }
                 } 
-                else if (GlobalType.DataType == DataType.BINARY)
+                else if (GlobalType.DataType == DataType.Binary)
                 {
                     // With no binary data yet received, the method returns early and skips the
                     // hide step below.
@@ -988,7 +987,7 @@ namespace TelroVik.UI.Controls
                                     if (sID >= 200)
                                     {
                                         index = 0;
-                                        while (CNoSignalView.NotGPSSA[index] != null && CNoSignalView.NotGPSSA[index].Length > 0 && index < 12)
+                                        while (index < 12 && CNoSignalView.NotGPSSA[index] != null && CNoSignalView.NotGPSSA[index].Length > 0)
                                         {
                                             if (sID == Convert.ToInt32(CNoSignalView.NotGPSSA[index]))
                                             {
@@ -1023,7 +1022,7 @@ namespace TelroVik.UI.Controls
                     }
                 }
             }
-            else if (GlobalType.DataType == DataType.BINARY)
+            else if (GlobalType.DataType == DataType.Binary)
             {
                 if(args.Data is SatelliteInformation)
                 {

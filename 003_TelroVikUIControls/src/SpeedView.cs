@@ -178,7 +178,7 @@ namespace TelroVik.UI.Controls
 
                 // Scales knots to km/h; DrawText divides by the same factor for the knots display,
                 // so the two must stay equal.
-                speed *= 1.825f;
+                speed *= 1.852f;
 
                 if (speed != _speed)
                 {
@@ -187,7 +187,7 @@ namespace TelroVik.UI.Controls
                 }
             }
             }
-            else if(GlobalType.DataType==DataType.Bin)
+            else if(GlobalType.DataType==DataType.Binary)
             {
                 if(e.Data is PositionInformation)
                 {
@@ -348,7 +348,7 @@ namespace TelroVik.UI.Controls
                     break;
 
                 case SpeedUnitType.Knots:
-                    speed = String.Format("{0:F}knots", _speed / 1.825f);
+                    speed = String.Format("{0:F}knots", _speed / 1.852f);
                     break;
             }
 

@@ -531,7 +531,7 @@ namespace TelroVik.UI.Controls
                             1,
                             positionInformation._hourOfUTCTime, 
                             positionInformation._minuteOfUTCTime,
-                            positionInformation._secondOfUTCTime);
+                            (int)positionInformation._secondOfUTCTime);
 
                         // The assignment above sets _time directly. This shift goes through the
                         // Time setter, so the offset is applied only while the view is running.

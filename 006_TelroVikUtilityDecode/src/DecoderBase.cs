@@ -117,7 +117,7 @@ namespace TelroVik.Utility.Decode
                 try
                 {
                     int length = 0;
-                    if (GlobalType.IOType == IOType.BinaryFile)
+                    if (GlobalType.IOType == IOType.File)
                     {
                         length = BinaryFile.ReadBytes(readBuf);
                     }
@@ -133,7 +133,7 @@ namespace TelroVik.Utility.Decode
                         }
                     }
 
-                    if (GlobalType.IOType == IOType.BinaryFile)
+                    if (GlobalType.IOType == IOType.File)
                     {
                         // A short block from a file means end of file, so the reader stops instead
                         // of spinning on empty reads.

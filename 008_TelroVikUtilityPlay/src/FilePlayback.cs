@@ -55,9 +55,13 @@ namespace TelroVik.Utility.Play
             _pause = false;
             _stop = false;
 
-            _decodeBaseList.Clear();
-
-            PreStart();
+            // After PreStart (loading ahead) its decode thread runs or is done and its read thread
+            // waits unstarted: what it loaded is played, not cleared and loaded again.
+            if (_readThread == null || _readThread.ThreadState != ThreadState.Unstarted)
+            {
+                _decodeBaseList.Clear();
+                PreStart();
+            }
 
             // Called again so the read thread exists; the decode thread is already running and is
             // kept.
@@ -144,6 +148,7 @@ namespace TelroVik.Utility.Play
                    return;
                }
                seekValue = value;
+               MoveForward();
             }
         }
         public override int CurrentValue

@@ -4,9 +4,7 @@ using System.Threading;
 using TelroVik.Utility.Creator;
 using TelroVik.Utility.Decode;
 using TelroVik.Utility.Global;
-using TelroVik.Utility.Global.Event;
 using TelroVik.Utility.IO;
-using TelroVik.Utility.IO.Data;
 using TelroVik.Utility.Parser;
 using Timer = System.Timers.Timer;
 namespace TelroVik.Utility.Play
@@ -401,9 +399,9 @@ namespace TelroVik.Utility.Play
             }
 
             /// <summary>
-            /// Replays queued entries up to seekValue under the list lock and sets each entry's
-            /// Percent to the new position. currentValue goes up by two on each pass, so every
-            /// other entry is skipped.
+            /// Takes queued entries from the front under the list lock and raises them at once until
+            /// one reaches seekValue, so the read thread goes on from there; currentValue follows
+            /// their Percent.
             /// </summary>
             protected void MoveForward()
             {
@@ -411,21 +409,19 @@ namespace TelroVik.Utility.Play
                 {
                     lock (_decodeBaseList)
                     {
-                        while (currentValue < seekValue)
+                        while (currentValue < seekValue && _decodeBaseList.Count > 0)
                         {
-                            PlaybackEventArgs baseClass = _decodeBaseList[currentValue];
-                            currentValue++;
+                            PlaybackEventArgs baseClass = _decodeBaseList[0];
+                            _decodeBaseList.RemoveAt(0);
                             if (baseClass != null)
                             {
-                                baseClass.Percent = currentValue;  
+                                currentValue = baseClass.Percent;
                             }
                             
                             if (this.PlaybackEvent != null && baseClass != null)
                             {
                                 this.PlaybackEvent(this, baseClass);
                             }
-
-                            currentValue++;
                         }
                     }
                 }

@@ -24,10 +24,6 @@ namespace TelroVik.Utility.Play
             get { return _data; }
         }
 
-        /// <summary>
-        /// Writable because MoveForward overwrites it with the running position while replaying
-        /// queued entries.
-        /// </summary>
         public int Percent
         {
             get { return _percent; ; }

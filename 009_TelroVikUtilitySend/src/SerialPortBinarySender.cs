@@ -82,6 +82,12 @@ namespace TelroVik.Utility.Send
         /// <param name="formatter">Other message formatter.</param>
         protected override void SendOther(object formatter)
         {
+            if (formatter == null)
+                throw new ArgumentNullException("The additional data must not be null for NavCommandType.Other!");
+            if (!(formatter is BinaryFormatterBase))
+                throw new NotSupportedException();
+            byte[] frame = BinaryParser.Encode((BinaryFormatterBase)formatter);
+            SerialPortIO.Write(frame, 0, frame.Length);
         }
     }
 }

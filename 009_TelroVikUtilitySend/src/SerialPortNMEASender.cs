@@ -18,11 +18,11 @@ namespace TelroVik.Utility.Send
             // A Simba formatter is expected to carry a NavResetSimba message. If it does not, the
             // cast below would yield null, so the type is checked first and an exception is thrown
             // instead.
-            NavNMEAFormatter formatter = new NavNMEAFormatter(NavNMEAType.Simba);
+            NavNMEAFormatter formatter = new NavNMEAFormatter(NavNMEAType.ResetSimba);
             if (!(formatter.NavMessage is NavResetSimba))
                 throw new NotSupportedException();
             NavResetSimba obj = formatter.NavMessage as NavResetSimba;
-            obj.Type = ResetType.FactoryReset;
+            obj.Type = ResetType.ResetToFactory;
             // Encode must run after Type is set, because Sentence is only written out afterwards
             // and must reflect the chosen reset type.
             NMEAParser.Encode(formatter);
@@ -36,7 +36,7 @@ namespace TelroVik.Utility.Send
         /// </summary>
         protected override void SendColdStart()
         {
-            NavNMEAFormatter formatter = new NavNMEAFormatter(NavNMEAType.Simba);
+            NavNMEAFormatter formatter = new NavNMEAFormatter(NavNMEAType.ResetSimba);
             if (!(formatter.NavMessage is NavResetSimba))
                 throw new NotSupportedException();
             NavResetSimba obj = formatter.NavMessage as NavResetSimba;
@@ -57,7 +57,7 @@ namespace TelroVik.Utility.Send
         /// </summary>
         protected override void SendWarmStart()
         {
-            NavNMEAFormatter formatter = new NavNMEAFormatter(NavNMEAType.Simba);
+            NavNMEAFormatter formatter = new NavNMEAFormatter(NavNMEAType.ResetSimba);
             if (!(formatter.NavMessage is NavResetSimba))
                 throw new NotSupportedException();
             NavResetSimba obj = formatter.NavMessage as NavResetSimba;
@@ -76,7 +76,7 @@ namespace TelroVik.Utility.Send
         /// </summary>
         protected override void SendHotStart()
         {
-            NavNMEAFormatter formatter = new NavNMEAFormatter(NavNMEAType.Simba);
+            NavNMEAFormatter formatter = new NavNMEAFormatter(NavNMEAType.ResetSimba);
             if (!(formatter.NavMessage is NavResetSimba))
                 throw new NotSupportedException();
             NavResetSimba obj = formatter.NavMessage as NavResetSimba;

@@ -106,6 +106,9 @@ namespace TelroVik.Utility.Parser.Binary
 			case 139:
 				binaryFormatterBase = new SetBinaryMessageOutputRate();
 				break;
+			case 140:
+				binaryFormatterBase = new SetDebugLevel();
+				break;
 			default:
 				return null;
 			}

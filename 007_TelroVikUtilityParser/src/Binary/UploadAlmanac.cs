@@ -151,12 +151,12 @@ namespace TelroVik.Utility.Parser.Binary
 
 		/// <summary>
 		/// The size is computed from numberOfSV, not from wordList.Count. With 2 satellites this is
-		/// 1 + 2*24 + 5 = 54 bytes.
+		/// 1 + 4 + 2*25 = 55 bytes.
 		/// </summary>
 		public override void Encode()
 		{
 			int index = base._payload.Length;
-			int size = base._payload.Length + (int)(this.numberOfSV * 8 * 3 + 5);
+			int size = base._payload.Length + (int)(this.numberOfSV * (1 + 8 * 3) + 4);
 			this.ResizePayload(size);
 			base._payload[index++] = this.packetID;
 			base._payload[index++] = this.endFlag;

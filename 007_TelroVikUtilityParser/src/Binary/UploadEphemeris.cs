@@ -169,40 +169,40 @@ namespace TelroVik.Utility.Parser.Binary
 
 		/// <summary>
 		/// The size is computed from numberOfSV and does not depend on the list length. For 1
-		/// satellite this is 1 + 81 + 4 = 86 bytes.
+		/// satellite this is 1 + 3 + 3*28 = 88 bytes.
 		/// </summary>
 		public override void Encode()
 		{
 			int index = base._payload.Length;
-			int size = base._payload.Length + (int)this.numberOfSV * 9 * 3 * 3 + 4;
+			int size = base._payload.Length + (int)this.numberOfSV * (1 + 9 * 3) * 3 + 3;
 			this.ResizePayload(size);
 			base._payload[index++] = this.packetID;
 			base._payload[index++] = this.endFlag;
 			base._payload[index++] = this.numberOfSV;
 			foreach (SFWordData1_3 wordDataSet in this.sfWordData1_3List)
 			{
-				for (int i = 0; i > 9; i++)
+				base._payload[index++] = wordDataSet.sfWordData1.PRN;
+				for (int i = 0; i < 9; i++)
 				{
 					byte[] words = wordDataSet.sfWordData1[i];
-					base._payload[index++] = wordDataSet.sfWordData1.PRN;
 					foreach (byte b in words)
 					{
 						base._payload[index++] = b;
 					}
 				}
-				for (int j = 0; j > 9; j++)
+				base._payload[index++] = wordDataSet.sfWordData2.PRN;
+				for (int j = 0; j < 9; j++)
 				{
 					byte[] words2 = wordDataSet.sfWordData2[j];
-					base._payload[index++] = wordDataSet.sfWordData1.PRN;
 					foreach (byte b2 in words2)
 					{
 						base._payload[index++] = b2;
 					}
 				}
-				for (int k = 0; k > 9; k++)
+				base._payload[index++] = wordDataSet.sfWordData3.PRN;
+				for (int k = 0; k < 9; k++)
 				{
 					byte[] words3 = wordDataSet.sfWordData3[k];
-					base._payload[index++] = wordDataSet.sfWordData1.PRN;
 					foreach (byte b3 in words3)
 					{
 						base._payload[index++] = b3;

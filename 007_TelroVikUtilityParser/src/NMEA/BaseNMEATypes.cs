@@ -15,9 +15,6 @@ namespace TelroVik.Utility.Parser.NMEA
         PowerManagementModeSetup = 7,
         FirmwareUpdateSetup = 8,
         NMEAVersionSetup = 9,
-        /// <summary>
-        /// DOP, elevation and CNO types create no message in the enum-based constructor.
-        /// </summary>
         SetDOPMaskConfiguration = 10,
         SetElevationMaskConfiguratio = 11,
         SetCNOMaskConfiguration = 12,

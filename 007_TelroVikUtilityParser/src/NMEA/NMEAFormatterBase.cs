@@ -88,8 +88,8 @@ namespace TelroVik.Utility.Parser.NMEA
 
 		/// <summary>
 		/// Parses by removing the dot and dividing by a power of ten. For example, "12.34" gives
-		/// 1234 / 100 = 12.34. If the value has no dot, IndexOf returns -1 and Remove throws, which
-		/// is caught, so the result is the -0.01 sentinel. Every parse failure yields -0.01.
+		/// 1234 / 100 = 12.34. A value with no dot is read as a whole number, so "545" gives 545.
+		/// Every parse failure yields -0.01.
 		/// </summary>
 		public static float ConvertToSingle(string value)
 		{
@@ -100,6 +100,10 @@ namespace TelroVik.Utility.Parser.NMEA
 			}
 			try
 			{
+				if (value.IndexOf('.') < 0)
+				{
+					value += ".";
+				}
 				int dotIndex = value.IndexOf('.');
 				string digits = value.Remove(dotIndex, 1);
 				long mantissa = Convert.ToInt64(digits);
@@ -138,6 +142,10 @@ namespace TelroVik.Utility.Parser.NMEA
 			}
 			try
 			{
+				if (value.IndexOf('.') < 0)
+				{
+					value += ".";
+				}
 				int dotIndex = value.IndexOf('.');
 				string digits = value.Remove(dotIndex, 1);
 				long mantissa = Convert.ToInt64(digits);
@@ -440,8 +448,8 @@ namespace TelroVik.Utility.Parser.NMEA
 		}
 
 		/// <summary>
-		/// Joins the fields with commas, then appends "*", the checksum in lowercase hex without
-		/// zero padding, and CRLF. A checksum of 10 is written as "a", not "0A".
+		/// Joins the fields with commas, then appends "*", the checksum as two lowercase hex digits,
+		/// and CRLF. A checksum of 10 is written as "0a".
 		/// </summary>
 		public override void Encode()
 		{
@@ -453,7 +461,7 @@ namespace TelroVik.Utility.Parser.NMEA
 			}
 			byte checkSum = NMEAFormatterBase.GenerateCheckSum(this._sentence);
 			this._sentence += "*";
-			this._sentence += Convert.ToString(checkSum, 16);
+			this._sentence += checkSum.ToString("x2");
 			this._sentence += "\r\n";
 		}
 

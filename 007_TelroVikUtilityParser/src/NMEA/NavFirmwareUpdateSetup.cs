@@ -10,7 +10,7 @@ namespace TelroVik.Utility.Parser.NMEA
         public NavFirmwareUpdateSetup(NavNMEAFormatter parent)
             : base(parent)
         {
-            _parent.ResizeFields(4, "PWU");
+            _parent.ResizeFields(4, "FWU");
         }
 
         public int FirmwareUpdate

@@ -39,7 +39,7 @@ namespace TelroVik.Utility.Parser.NMEA
         public virtual void Encode()
         {
             // Joins the fields with commas but leaves out the last one. For tag, "A", "B", "" this
-            // gives tag,A,B and then "*", a lowercase hex checksum of that text, and CRLF.
+            // gives tag,A,B and then "*", a two-digit lowercase hex checksum of that text, and CRLF.
             Sentence = Fields()[0];
             for (int i = 1; i < Fields().Length-1; i++)
             {
@@ -48,9 +48,7 @@ namespace TelroVik.Utility.Parser.NMEA
             }
 
             Sentence += "*";
-            // Convert.ToString in base 16 adds no leading zero, so a checksum below 16 comes out
-            // as one digit.
-            Sentence += System.Convert.ToString(NMEAFormatterBase.GenerateCheckSum(Sentence), 16); //Hex format.
+            Sentence += NMEAFormatterBase.GenerateCheckSum(Sentence).ToString("x2"); //Hex format.
             Sentence += "\r\n";
         }
     }

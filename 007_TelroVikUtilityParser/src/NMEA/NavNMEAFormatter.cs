@@ -11,8 +11,8 @@ namespace TelroVik.Utility.Parser.NMEA
             : base(parent)
         {
             // Sizes the parent's field array to four slots, with slot 0 set to "$PNAWS" and slot 1
-            // to "VRS"; slot 2 holds the version.
-            _parent.ResizeFields(4, "VRS");
+            // to "NVS"; slot 2 holds the version.
+            _parent.ResizeFields(4, "NVS");
         }
 
         public int NmeaVersion
@@ -386,11 +386,9 @@ namespace TelroVik.Utility.Parser.NMEA
                 case NavNMEAType.NMEAVersionSetup: _navMessageBase = new NavNMEAVersionSetup(this); break;
                 case NavNMEAType.ResponseStatus: _navMessageBase = new NavResponseState(this); break;
                 case NavNMEAType.Query: _navMessageBase = new NavQuery(this); break;
-                // These three types create no message object, so NavMessage will later try to
-                // rebuild it from the field text.
-                case NavNMEAType.SetDOPMaskConfiguration:
-                case NavNMEAType.SetElevationMaskConfiguratio:
-                case NavNMEAType.SetCNOMaskConfiguration: break;
+                case NavNMEAType.SetDOPMaskConfiguration: _navMessageBase = new NavSetDOPMaskConfiguration(this); break;
+                case NavNMEAType.SetElevationMaskConfiguratio: _navMessageBase = new NavSetElevationMaskConfiguration(this); break;
+                case NavNMEAType.SetCNOMaskConfiguration: _navMessageBase = new NavSetCNOMaskConfiguration(this); break;
                 case NavNMEAType.Response: _navMessageBase = new NavResponser(this); break;
                 default: break;
             }
@@ -408,8 +406,8 @@ namespace TelroVik.Utility.Parser.NMEA
             string[] ids = msgID.Split('*');
             msgID = ids[0];
 
-            // ELE, CNO, DOP, NAV and PBK are accepted but create nothing, and _navMessageBase
-            // stays null. Unlisted IDs throw.
+            // PBK is accepted but creates nothing, and _navMessageBase stays null. Unlisted IDs
+            // throw.
             if (msgID == "SSP")
             {
                 _navMessageBase = new NavSetSerialPort(this);
@@ -456,15 +454,19 @@ namespace TelroVik.Utility.Parser.NMEA
             }
             else if (msgID == "ELE")
             {
+                _navMessageBase = new NavSetElevationMaskConfiguration(this);
             }
             else if (msgID == "CNO")
             {
+                _navMessageBase = new NavSetCNOMaskConfiguration(this);
             }
             else if (msgID == "DOP")
             {
+                _navMessageBase = new NavSetDOPMaskConfiguration(this);
             }
             else if (msgID == "NAV")
             {
+                _navMessageBase = new NavSetNavigationMaskConfiguration(this);
             }
             else if ((msgID == "GGA" || msgID == "GLL" || msgID == "GSA" || msgID == "GSV" || msgID == "RMC" || msgID == "VTG" || msgID == "ZDA" || msgID == "FWV")
                 && header == "$PNAWQ")
@@ -513,8 +515,7 @@ namespace TelroVik.Utility.Parser.NMEA
 
         public override void Encode()
         {
-            // Throws NullReferenceException when NavMessage is null, such as for the
-            // ELE/CNO/DOP/NAV IDs.
+            // Throws NullReferenceException when NavMessage is null, such as for the PBK ID.
             NavMessage.Encode();
         }
 
