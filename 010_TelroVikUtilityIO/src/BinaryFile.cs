@@ -1,5 +1,3 @@
-using System.IO;
-
 namespace TelroVik.Utility.IO
 {
     /// <summary>
@@ -7,39 +5,20 @@ namespace TelroVik.Utility.IO
     /// </summary>
     public static class BinaryFile
     {
-        #region Self define
-        private static FileStream _stream;
-        #endregion
-
         #region Function
-        internal static void Open(string path)
-        {
-            Close();
-            _stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-        }
-
-        internal static void Close()
-        {
-            if (_stream != null)
-            {
-                _stream.Close();
-                _stream = null;
-            }
-        }
-
         public static long TotalLength
         {
-            get { return _stream == null ? 0 : _stream.Length; }
+            get { return FileIO.TotalLength; }
         }
 
         public static long ReadedLength
         {
-            get { return _stream == null ? 0 : _stream.Position; }
+            get { return FileIO.ReadedLength; }
         }
 
         public static bool End
         {
-            get { return _stream == null || _stream.Position >= _stream.Length; }
+            get { return FileIO.End; }
         }
 
         /// <summary>
@@ -51,10 +30,10 @@ namespace TelroVik.Utility.IO
             {
                 return 0;
             }
-            int b = _stream.ReadByte();
+            int b = FileIO.Stream.ReadByte();
             if (peek)
             {
-                _stream.Position--;
+                FileIO.Stream.Position--;
             }
             return (byte)b;
         }
@@ -64,7 +43,7 @@ namespace TelroVik.Utility.IO
         /// </summary>
         public static int ReadBytes(byte[] buf)
         {
-            return _stream.Read(buf, 0, buf.Length);
+            return FileIO.Stream.Read(buf, 0, buf.Length);
         }
         #endregion
     }

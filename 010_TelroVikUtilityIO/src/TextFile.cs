@@ -9,39 +9,23 @@ namespace TelroVik.Utility.IO
     public static class TextFile
     {
         #region Self define
-        private static FileStream _stream;
         private const string PBK = "$PNAWR,PBK,";
         #endregion
 
         #region Function
-        internal static void Open(string path)
-        {
-            Close();
-            _stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-        }
-
-        internal static void Close()
-        {
-            if (_stream != null)
-            {
-                _stream.Close();
-                _stream = null;
-            }
-        }
-
         public static long TotalLength
         {
-            get { return _stream == null ? 0 : _stream.Length; }
+            get { return FileIO.TotalLength; }
         }
 
         public static long ReadedLength
         {
-            get { return _stream == null ? 0 : _stream.Position; }
+            get { return FileIO.ReadedLength; }
         }
 
         public static bool End
         {
-            get { return _stream == null || _stream.Position >= _stream.Length; }
+            get { return FileIO.End; }
         }
 
         /// <summary>
@@ -53,7 +37,7 @@ namespace TelroVik.Utility.IO
         {
             StringBuilder line = new StringBuilder();
             int b;
-            while (!End && (b = _stream.ReadByte()) >= 0)
+            while (!End && (b = FileIO.Stream.ReadByte()) >= 0)
             {
                 line.Append((char)b);
                 if (b == '\n')
@@ -62,12 +46,12 @@ namespace TelroVik.Utility.IO
                 }
                 if (line.Length == PBK.Length && line.ToString() == PBK)
                 {
-                    int first = _stream.ReadByte();
-                    int second = _stream.ReadByte();
+                    int first = FileIO.Stream.ReadByte();
+                    int second = FileIO.Stream.ReadByte();
                     line.Append((char)first);
                     line.Append((char)second);
                     int bodyLen = first | (second << 8);
-                    for (int i = 0; i < bodyLen + 5 && (b = _stream.ReadByte()) >= 0; ++i)
+                    for (int i = 0; i < bodyLen + 5 && (b = FileIO.Stream.ReadByte()) >= 0; ++i)
                     {
                         line.Append((char)b);
                     }
