@@ -28,6 +28,14 @@ namespace TelroVik.Utility.IO
             }
         }
 
+        /// <summary>
+        /// Whether a log is open; a file playback's decoder closes it when its thread ends.
+        /// </summary>
+        public static bool IsOpen
+        {
+            get { return _stream != null; }
+        }
+
         internal static FileStream Stream
         {
             get { return _stream; }

@@ -412,9 +412,23 @@ namespace TelroVik.Utility
                 return;
             }
             _loadFileProgress.Stop();
-            _playBackBar.Stop();
-            _playBackBar.Playback = null;
-            _playback.Stop();
+            if (_playback is FilePlayback)
+            {
+                // The bar stops the file playback and returns to Play. The playback's decoder
+                // closes the log when its thread ends, which may first wait for this thread (the
+                // load progress) or the playback pause: wait for it, or it would close the next log.
+                _playBackBar.Stop();
+                _playBackBar.Playback = null;
+                for (int i = 0; i < 500 && FileIO.IsOpen; i++)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(10);
+                }
+            }
+            else
+            {
+                _playback.Stop();
+            }
             foreach (BaseView view in _views)
             {
                 view.Pause();

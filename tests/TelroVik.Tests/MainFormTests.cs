@@ -85,8 +85,24 @@ namespace TelroVik.Tests
             {
                 form.Show();
                 Assert.True(Plays<NMEAOutputView>(form, Data("play.nmea"), DataType.NMEA, "$GPVTG"));
+                // At the end of the file the bar returns to Play.
+                Control play = Find<PlayBackBar>(form).Controls.Find("btnPlay", false)[0];
+                Assert.True(WaitFor(() => play.Visible));
                 Assert.True(Plays<BinaryOutputView>(form, Data("play.bin"), DataType.Binary, "Position Information"));
                 Assert.Throws<InvalidDataException>(() => form.OpenLog(Data("play.bin"), DataType.NMEA));
+            }
+        }
+
+        [Fact]
+        public void OpeningALogWhileAnotherLoadsPlaysTheNewOne()
+        {
+            string loading = Path.GetTempFileName();
+            File.WriteAllText(loading, string.Concat(Enumerable.Repeat(File.ReadAllText(Data("play.nmea")), 30)));
+            using (MainForm form = new MainForm())
+            {
+                form.Show();
+                form.OpenLog(loading, DataType.NMEA);
+                Assert.True(Plays<NMEAOutputView>(form, Data("play.nmea"), DataType.NMEA, "$GPVTG"));
             }
         }
 
