@@ -117,6 +117,9 @@ namespace TelroVik.Tests
                 Assert.True(Shows<NMEAOutputView>(form, "$GPGGA"));
                 form.SendCommand(NavCommandType.ColdStart, null);
                 Assert.Contains("$PNAWS,RST,3", Encoding.ASCII.GetString(receiver.Received(12)));
+                form.SendCommand(NavCommandType.SwitchToBinary, null);
+                Assert.Contains("$PNAWS,SBP,1", Encoding.ASCII.GetString(receiver.Received(46)));
+                Assert.Equal(DataType.Binary, GlobalType.DataType);
                 form.Disconnect();
             }
         }
