@@ -356,11 +356,11 @@ namespace TelroVik.Utility.Play
                     try
                     {
                         // The join is bounded at 100 ms and the reference is dropped either way,
-                        // so a thread that is still running is abandoned.
+                        // so a thread that is still running, or never started, is abandoned.
                         _readThread.Join(100);
-                        _readThread = null;
                     }
                     catch (Exception) { }
+                    _readThread = null;
                     _cancelWaitHandle = null;
                 }
                 ///结束解码线程 

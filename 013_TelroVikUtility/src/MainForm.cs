@@ -64,6 +64,7 @@ namespace TelroVik.Utility
             }
 
             _playBackBar.Dock = DockStyle.Bottom;
+            _playBackBar.Enabled = false;
             _playBackBar.PlaybackStatusEvent += playBackBar_PlaybackStatusEvent;
             _loadFileProgress.Dock = DockStyle.Bottom;
             _loadFileProgress.CancelEvent += delegate { _playBackBar.Stop(); };
@@ -227,14 +228,14 @@ namespace TelroVik.Utility
         /// </summary>
         public void OpenLog(string file, DataType dataType)
         {
-            CheckLog(file, dataType);
-            CloseSource();
+            Disconnect();
             GlobalType.IOType = IOType.File;
             GlobalType.DataType = dataType;
             FilePlayback playback = new FilePlayback();
             playback.File = file;
             SetPlayback(playback);
             _playBackBar.Playback = playback;
+            _playBackBar.Enabled = true;
             _loadFileProgress.Playback = playback;
             _loadFileProgress.FileName = file;
             _loadFileProgress.Start();
@@ -352,22 +353,6 @@ namespace TelroVik.Utility
         #endregion
 
         #region Private Function
-        /// <summary>
-        /// A log starts with a sentence ('$') or a frame (E0 E2) of its protocol.
-        /// </summary>
-        private static void CheckLog(string file, DataType dataType)
-        {
-            byte[] head = new byte[2];
-            using (FileStream stream = File.OpenRead(file))
-            {
-                stream.Read(head, 0, 2);
-            }
-            if (dataType == DataType.NMEA ? head[0] != '$' : head[0] != 0xE0 || head[1] != 0xE2)
-            {
-                throw new InvalidDataException(file + " is not a " + dataType + " log.");
-            }
-        }
-
         private void CheckConnected()
         {
             if (!(_playback is SerialPortPlayback))
@@ -419,6 +404,7 @@ namespace TelroVik.Utility
                 // load progress) or the playback pause: wait for it, or it would close the next log.
                 _playBackBar.Stop();
                 _playBackBar.Playback = null;
+                _playBackBar.Enabled = false;
                 for (int i = 0; i < 500 && FileIO.IsOpen; i++)
                 {
                     Application.DoEvents();

@@ -69,40 +69,70 @@ namespace TelroVik.Tests
             return seen;
         }
 
+        static Button PlayButton(MainForm form)
+        {
+            return (Button)Find<PlayBackBar>(form).Controls.Find("btnPlay", false)[0];
+        }
+
         /// <summary>
         /// Opens the log and presses the playback bar's Play, as a user does.
         /// </summary>
         static bool Plays<T>(MainForm form, string file, DataType type, string text) where T : BaseView
         {
             form.OpenLog(file, type);
-            return Shows<T>(form, text, ((Button)Find<PlayBackBar>(form).Controls.Find("btnPlay", false)[0]).PerformClick);
+            return Shows<T>(form, text, PlayButton(form).PerformClick);
         }
 
+        /// <summary>
+        /// The logs begin inside a sentence and inside a frame, as a capture may: they play from
+        /// the first whole one.
+        /// </summary>
         [Fact]
-        public void OpeningAnNmeaAndABinaryLogFillsTheViews()
+        public void OpeningAnNmeaAndABinaryLogFillsTheViewsAndTheTrackRoundTrips()
         {
+            string nmea = Path.GetTempFileName();
+            string binary = Path.GetTempFileName();
+            File.WriteAllText(nmea, "6802,N,00630.3372,W*00\r\n" + File.ReadAllText(Data("play.nmea")));
+            File.WriteAllBytes(binary, new byte[] { 0x03, 0xF0, 0xF3 }.Concat(File.ReadAllBytes(Data("play.bin"))).ToArray());
+            string track = Path.GetTempFileName();
+            string again = Path.GetTempFileName();
             using (MainForm form = new MainForm())
             {
                 form.Show();
-                Assert.True(Plays<NMEAOutputView>(form, Data("play.nmea"), DataType.NMEA, "$GPVTG"));
+                Assert.True(Plays<NMEAOutputView>(form, nmea, DataType.NMEA, "$GPVTG"));
+                form.DynamicShowView.SaveData(track);
+                form.DynamicShowView.LoadData(track);
+                form.DynamicShowView.SaveData(again);
+                double[] saved = Latitudes(track);
+                Assert.True(saved.Length > 5);
+                Assert.Equal(saved, Latitudes(again), new Tolerance());
                 // At the end of the file the bar returns to Play.
-                Control play = Find<PlayBackBar>(form).Controls.Find("btnPlay", false)[0];
-                Assert.True(WaitFor(() => play.Visible));
-                Assert.True(Plays<BinaryOutputView>(form, Data("play.bin"), DataType.Binary, "Position Information"));
-                Assert.Throws<InvalidDataException>(() => form.OpenLog(Data("play.bin"), DataType.NMEA));
+                Assert.True(WaitFor(() => PlayButton(form).Visible));
+                Assert.True(Plays<BinaryOutputView>(form, binary, DataType.Binary, "Position Information"));
             }
         }
 
         [Fact]
-        public void OpeningALogWhileAnotherLoadsPlaysTheNewOne()
+        public void PlayBeforeAnyLogDoesNothing()
         {
-            string loading = Path.GetTempFileName();
-            File.WriteAllText(loading, string.Concat(Enumerable.Repeat(File.ReadAllText(Data("play.nmea")), 30)));
             using (MainForm form = new MainForm())
             {
                 form.Show();
-                form.OpenLog(loading, DataType.NMEA);
-                Assert.True(Plays<NMEAOutputView>(form, Data("play.nmea"), DataType.NMEA, "$GPVTG"));
+                PlayButton(form).PerformClick();
+                Assert.True(PlayButton(form).Visible);
+            }
+        }
+
+        [Fact]
+        public void CancelWhileALogLoadsThenPlayPlaysTheWholeLog()
+        {
+            using (MainForm form = new MainForm())
+            {
+                form.Show();
+                form.OpenLog(Data("play.nmea"), DataType.NMEA);
+                ((Button)Find<LoadFileProgress>(form).Controls.Find("cancelButton", false)[0]).PerformClick();
+                Assert.True(WaitFor(() => !FileIO.IsOpen));
+                Assert.True(Shows<NMEAOutputView>(form, "$GPVTG", PlayButton(form).PerformClick));
             }
         }
 
@@ -154,11 +184,12 @@ namespace TelroVik.Tests
                 form.Connect(SerialPortIO.PortName, 115200, DataType.NMEA);
                 form.StartLog(log);
                 Assert.True(Shows<NMEAOutputView>(form, "$GPVTG"));
-                form.Disconnect();
+                Find<NMEAOutputView>(form).Clear();
+                // Opening a log ends the reading and the logging: the log is closed.
+                Assert.True(Plays<NMEAOutputView>(form, log, DataType.NMEA, "$GPVTG"));
+                File.Open(log, FileMode.Open, FileAccess.Write, FileShare.ReadWrite).Dispose();
                 Assert.StartsWith("$GP", File.ReadAllText(log));
                 Assert.EndsWith("\r\n", File.ReadAllText(log));
-                Find<NMEAOutputView>(form).Clear();
-                Assert.True(Plays<NMEAOutputView>(form, log, DataType.NMEA, "$GPVTG"));
             }
         }
 
@@ -175,11 +206,9 @@ namespace TelroVik.Tests
         }
 
         [Fact]
-        public void SnapshotWritesAnImageAndTheTrackRoundTrips()
+        public void SnapshotWritesAnImage()
         {
             string image = Path.GetTempFileName() + ".png";
-            string track = Path.GetTempFileName();
-            string again = Path.GetTempFileName();
             using (MainForm form = new MainForm())
             {
                 form.Show();
@@ -188,13 +217,6 @@ namespace TelroVik.Tests
                 {
                     Assert.Equal(form.CurrentView.ClientSize, loaded.Size);
                 }
-                Assert.True(Plays<NMEAOutputView>(form, Data("play.nmea"), DataType.NMEA, "$GPVTG"));
-                form.DynamicShowView.SaveData(track);
-                form.DynamicShowView.LoadData(track);
-                form.DynamicShowView.SaveData(again);
-                double[] saved = Latitudes(track);
-                Assert.True(saved.Length > 5);
-                Assert.Equal(saved, Latitudes(again), new Tolerance());
             }
         }
 

@@ -28,14 +28,9 @@ namespace TelroVik.Tests
         }
 
         [Theory]
-        // $PNAWS,RST,3 with its checksum, then the fixed cold start frame.
-        [InlineData(DataType.NMEA, NavCommandType.ColdStart,
-            "24 50 4E 41 57 53 2C 52 53 54 2C 33 2A 33 64 0D 0A B5 62 06 04 04 00 FF FF 02 00 0E 61")]
+        // The NMEA cold start and switch to binary are sent through the main window in MainFormTests.
         // Reset configuration (ID 138), mode 3.
         [InlineData(DataType.Binary, NavCommandType.ColdStart, "E0 E2 03 00 01 8A 03 8A 03 F0 F3")]
-        // $PNAWS,SBP,1*2b
-        [InlineData(DataType.NMEA, NavCommandType.SwitchToBinary,
-            "24 50 4E 41 57 53 2C 53 42 50 2C 31 2A 32 62 0D 0A")]
         // Switch to NMEA (ID 129), mode 1.
         [InlineData(DataType.Binary, NavCommandType.SwitchToNMEA, "E0 E2 03 00 01 81 01 81 01 F0 F3")]
         // "$PNAWQ,VER" gets *34 and CR LF.

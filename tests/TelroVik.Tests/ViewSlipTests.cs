@@ -201,6 +201,8 @@ namespace TelroVik.Tests
             {
                 sky.SaveProperties(file);
                 sky.LoadProperties(file);
+                // The file names the view it was saved from; another view refuses it.
+                Assert.Throws<NotSupportedException>(() => new CNoSignalView().LoadProperties(file));
             }
             finally
             {
