@@ -285,6 +285,12 @@ namespace TelroVik.Utility
         {
             CheckConnected();
             DataType dataType = GlobalType.DataType;
+            // Step 1: the firmware-update command in the connected protocol starts the loader.
+            NavNMEAFormatter nmea = new NavNMEAFormatter(NavNMEAType.FirmwareUpdateSetup);
+            ((NavFirmwareUpdateSetup)nmea.NavMessage).FirmwareUpdate = 1;
+            Parser.Binary.FirmwareUpdate binary = new Parser.Binary.FirmwareUpdate();
+            binary.FirmWareUpdateMode = 1;
+            SendCommand(NavCommandType.Other, dataType == DataType.NMEA ? (object)nmea : binary);
             CloseSource();
             bool success;
             using (SerialPort port = new SerialPort(SerialPortIO.PortName, SerialPortIO.BaudRate))

@@ -7,6 +7,7 @@ Stage 2: each command starts with '$', echoed '$'; 'B' + base(4) -> 'B'; 'A' + c
 'E' -> 'E' (erase); 'C' + 512 bytes -> 'C', stored at the last code address; 'D' ends the loader.
 The flashed image, from the base address on, is written to image_path after every 'E' and 'C',
 before the answer, so it is complete when the program has its last answer.
+receiver.py enters it on the program's firmware-update command (step 1); it then waits for '?'.
 """
 import os
 import select
@@ -37,7 +38,9 @@ def _write_image(image_path, base, flash):
 
 
 def run(fd, image_path):
-    """Runs the loader on the pty master fd after the "?" that starts it; returns after "D"."""
+    """Runs the loader on the pty master fd after the command that starts it; returns after "D"."""
+    while _read(fd, 1) != b"?":
+        pass
     os.write(fd, b"!")
     while True:
         command = _read(fd, 1)

@@ -4,20 +4,23 @@
 Makes a pty pair and links the program's end to LINK (e.g. /tmp/ttyGPS; the program opens it as
 its serial port, with ptyserial.so preloaded). Sends LOG, NMEA sentence by sentence or (--binary)
 frame by frame, at a steady pace, from the start again at the end. Appends every byte the program
-sends to RECEIVED, so a run shows which commands arrived. With --image, a "?" ending what the
-program sent starts the firmware loader (loader.py): no log is sent until its "D", and the
-flashed image is written to IMAGE.
+sends to RECEIVED, so a run shows which commands arrived. With --image, the firmware-update
+command ($PNAWS,FWU,1 or binary message 137 mode 1) starts the firmware loader (loader.py): no
+log is sent until its "D", and the flashed image is written to IMAGE.
 
     python3 receiver.py LINK LOG RECEIVED [--binary] [--interval SECONDS] [--image IMAGE]
 """
 import argparse
 import os
+import re
 import select
 import termios
 import time
 import tty
 
 import loader
+
+FIRMWARE_UPDATE = re.compile(rb"\$PNAWS,FWU,1|\xe0\xe2...\x89\x01", re.S)
 
 
 def split_nmea(data):
@@ -81,7 +84,7 @@ class Receiver:
                     data = b""
                 if data:
                     self.handle_incoming(data)
-                    if self.image and data.endswith(b"?"):
+                    if self.image and FIRMWARE_UPDATE.search(data):
                         loader.run(self.master, self.image)
                         next_send = time.monotonic()
             if time.monotonic() >= next_send and self.pieces:

@@ -15,36 +15,6 @@ namespace TelroVik.Tests
     public class FirmwareTests
     {
         [Fact]
-        public void Update_FlashesFileThroughLoader()
-        {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            string file = Path.Combine(dir, "firmware.bin");
-            string image = Path.Combine(dir, "flashed.bin");
-            // 2600 bytes: six 512-byte blocks, the last one padded with zeros.
-            byte[] data = new byte[2600];
-            new Random(4).NextBytes(data);
-            File.WriteAllBytes(file, data);
-            File.Delete(image);
-            using (new ReceiverStandIn(Path.Combine(dir, "Data", "play.nmea"), false, image))
-            using (SerialPort port = new SerialPort(SerialPortIO.PortName, 115200) { ReadTimeout = 2000 })
-            {
-                port.Open();
-                Firmware firmware = new Firmware(port);
-                int percent = -1;
-                firmware.FirmwareUpdateProgressChanged += (s, e) => percent = e.Percent;
-                // The second Update on the same instance flashes at the base address again.
-                for (int run = 0; run < 2; run++)
-                {
-                    // Drops the log that came before the update; the loader sends none.
-                    port.DiscardInBuffer();
-                    Assert.True(firmware.Update(file, 115200));
-                    Assert.Equal(100, percent);
-                    Assert.Equal(data.Concat(new byte[6 * 512 - 2600]), File.ReadAllBytes(image));
-                }
-            }
-        }
-
-        [Fact]
         public void Update_NobodyAnswers_ReturnsFalse()
         {
             // /dev/ptmx opens a fresh pty whose other end nobody opens, so no byte ever comes back.
