@@ -97,6 +97,7 @@ namespace TelroVik.Utility.FirmwareUpdateEngine
                 if (inbyte == 0x21) break; // 0x21 = '!' # 如收到'!'回應裝置已準備好進行下載程序
             }
             while (cnts-- >= 0);
+            if (inbyte != 0x21) return false; // no loader answered '!'
 
             uint programAddr = 0x400000; //Algorithm storage position in SRAM
             byte[] buffer = global::FirmwareUpdate.Properties.Resources.alg; // 讀出嵌入的ER7100 SRAM Algorithm

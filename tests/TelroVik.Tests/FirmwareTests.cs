@@ -24,5 +24,19 @@ namespace TelroVik.Tests
                 Assert.False(new Firmware(port).Update(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "play.nmea"), 115200));
             }
         }
+
+        [Fact]
+        public void Update_SentencesButNoLoader_ReturnsFalse()
+        {
+            // Its checksum and text hold every answer byte of stage 2: '$', 'B', 'A', 'E', 'C'.
+            string log = Path.GetTempFileName();
+            File.WriteAllText(log, "$GPRMC,092749.000,A,5321.6811,N,00630.3372,E,0.02,31.66,280511,,,A*5B\r\n");
+            using (new ReceiverStandIn(log, false))
+            using (SerialPort port = new SerialPort(SerialPortIO.PortName, 115200) { ReadTimeout = 1000 })
+            {
+                port.Open();
+                Assert.False(new Firmware(port).Update(log, 115200));
+            }
+        }
     }
 }
