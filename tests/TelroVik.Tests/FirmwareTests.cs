@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.IO.Ports;
 using TelroVik.Utility.FirmwareUpdateEngine;
+using TelroVik.Utility.IO;
 using Xunit;
 
 namespace TelroVik.Tests
