@@ -11,6 +11,12 @@ namespace TelroVik.UI.Controls
     {
         private IContainer components;
 
+        /// <summary>
+        /// Collects what AppendText gets while AppendBytes builds one frame's dump, so the text box
+        /// takes the frame in one append.
+        /// </summary>
+        private System.Text.StringBuilder frameDump;
+
         public BinaryDataRichTextBox()
         {
             InitializeComponent();
@@ -41,6 +47,7 @@ namespace TelroVik.UI.Controls
         /// </summary>
         public void AppendBytes(uint address, byte[] bytes, string type)
         {
+            frameDump = new System.Text.StringBuilder();
             AppendAddress(address);
             AppendText(" ");
 
@@ -103,10 +110,19 @@ namespace TelroVik.UI.Controls
                 AppendText(type);
             }
             AppendText("\r\n");
+
+            string dump = frameDump.ToString();
+            frameDump = null;
+            base.AppendText(dump);
         }
 
         public new void AppendText(string text)
         {
+            if (frameDump != null)
+            {
+                frameDump.Append(text);
+                return;
+            }
             base.AppendText(text);
         }
 

@@ -489,9 +489,11 @@ namespace TelroVik.UI.Controls
         {
             base.Clear();
 
-            // Text and ranges are cleared together so that no range points past the text.
+            // Text, ranges and selection are cleared together so that no range points past the text
+            // and Save writes no message that is gone.
             this.binaryTextBox.Clear();
             this.binaryDataLineInfoList.Clear();
+            this.selectedinaryFormatterBaseList.Clear();
         }
 
         #endregion

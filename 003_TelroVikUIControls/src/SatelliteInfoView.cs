@@ -18,6 +18,7 @@ namespace TelroVik.UI.Controls
         /// </summary>
         GSVFormatter[] _gsvFormatter = new GSVFormatter[0];
         GSAFormatter _gsaFormatter;
+        SatelliteInformation _satelliteInformation;
         string[] _header = new string[4] { "SV number", "Azimuth", "Elevation", "SN Ratio" };
 
 		public SatelliteInfoView()
@@ -71,6 +72,12 @@ namespace TelroVik.UI.Controls
                     }
                     break;
                 case DataType.Binary:
+                    // Each satellite frame is a complete set, so the table is rebuilt from it.
+                    if (e.Data is SatelliteInformation)
+                    {
+                        _satelliteInformation = e.Data as SatelliteInformation;
+                        UpdateView();
+                    }
                     break;
                 default:
                     break;
@@ -155,6 +162,17 @@ namespace TelroVik.UI.Controls
 					if (snrValue >= 0)
 						newItem.SubItems.Add(snrValue.ToString());
 					satelliteInfoList.Items.Add(newItem);
+                }
+            }
+            if (GlobalType.DataType == DataType.Binary && _satelliteInformation != null)
+            {
+                foreach (SatelliteInformationDetail detail in _satelliteInformation.svInfoDetailArray)
+                {
+                    ListViewItem newItem = new ListViewItem(detail.FRN.ToString());
+                    newItem.SubItems.Add(detail.Azimuth.ToString());
+                    newItem.SubItems.Add(detail.Elevation.ToString());
+                    newItem.SubItems.Add(detail.CNO.ToString());
+                    satelliteInfoList.Items.Add(newItem);
                 }
             }
 		}

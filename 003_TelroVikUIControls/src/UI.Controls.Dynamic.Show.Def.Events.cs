@@ -561,6 +561,8 @@ namespace TelroVik.UI.Controls
                                 }
                             }
                         }
+                        // The satellite frame completes a binary cycle, so the view scrolls here.
+                        UpdateView();
                         return;
                     }
                     else return;

@@ -135,10 +135,57 @@ namespace TelroVik.Tests
         public void BinaryOutputViewShowsTheFramesOfABinaryLog()
         {
             BinaryOutputView binary = new BinaryOutputView();
+            BinaryDataRichTextBox box = Field<BinaryDataRichTextBox>(binary, "binaryTextBox");
             string text = null;
-            Play("views.bin", DataType.Binary, () => (text = Field<RichTextBox>(binary, "binaryTextBox").Text).Contains("Satellite Information"), binary);
+            int changes = 0, appends = 0;
+            box.TextChanged += (s, e) => changes++;
+            Play("views.bin", DataType.Binary, () =>
+            {
+                appends = changes;
+                return (text = box.Text).Contains("Satellite Information");
+            }, binary);
             Assert.StartsWith("00000000 E0 E2 68 00 01 00", text);
             Assert.Contains("Position Information", text);
+            // Each frame's dump reaches the text box in one append.
+            Assert.Equal(2, appends);
+        }
+
+        [Fact]
+        public void BinaryOutputViewClearAllDropsTheSelection()
+        {
+            BinaryOutputView binary = new BinaryOutputView();
+            BinaryDataRichTextBox box = Field<BinaryDataRichTextBox>(binary, "binaryTextBox");
+            int selected = -1;
+            Play("views.bin", DataType.Binary, () =>
+            {
+                if (box.TextLength == 0)
+                {
+                    return false;
+                }
+                // A click on the first frame selects it; after Clear All, Save has nothing to write.
+                box.CurrentCharIndexChanged(box, new CharIndexArgs(0, false));
+                Field<ToolStripMenuItem>(binary, "clearAllToolStripMenuItem").PerformClick();
+                selected = Field<IList>(binary, "selectedinaryFormatterBaseList").Count;
+                return true;
+            }, binary);
+            Assert.Equal(0, selected);
+        }
+
+        [Fact]
+        public void DynamicShowViewDrawsABinaryFixInTheMiddle()
+        {
+            DynamicShowView dynamic = new DynamicShowView();
+            // The satellite frame ends the cycle: the map scrolls to the fix and draws it there.
+            Play("views.bin", DataType.Binary, () => ViewSlipTests.Draw(dynamic).GetPixel(dynamic.Width / 2, dynamic.Height / 2).ToArgb() != dynamic.BackColor.ToArgb(), dynamic);
+        }
+
+        [Fact]
+        public void SatelliteInfoViewListsTheSatellitesOfABinaryFrame()
+        {
+            SatelliteInfoView satellites = new SatelliteInfoView();
+            ListView table = Field<ListView>(satellites, "satelliteInfoList");
+            Play("views.bin", DataType.Binary, () => table.Items.Count == 2, satellites);
+            Assert.Equal(new[] { "17", "270", "45", "40" }, table.Items[1].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(i => i.Text));
         }
 
         [Fact]

@@ -55,7 +55,7 @@ namespace TelroVik.Tests
             return type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
         }
 
-        static Bitmap Draw(Control control)
+        internal static Bitmap Draw(Control control)
         {
             Bitmap bmp = new Bitmap(control.Width, control.Height);
             control.DrawToBitmap(bmp, new Rectangle(0, 0, control.Width, control.Height));
