@@ -18,7 +18,7 @@ namespace TelroVik.UI.Controls
         private System.Drawing.Printing.PrintDocument printDocument;
         public delegate void DataReceivedEvent(PlaybackEventArgs args);
 
-        public System.Drawing.Printing.PrintDocument PrintDocument
+        public virtual System.Drawing.Printing.PrintDocument PrintDocument
         {
             get { return printDocument; }
         }

@@ -517,6 +517,7 @@ namespace TelroVik.UI.Controls
                     valueTextFont.Dispose();
                     valueTextFont = null;
                 }
+                ValueTextFont(e.Graphics, e.MarginBounds);
                 itemIndex = 0;
                 int top = e.MarginBounds.Top;
                 foreach (SignalListBoxitemData itemData in printItems)

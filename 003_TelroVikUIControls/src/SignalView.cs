@@ -391,7 +391,7 @@ namespace TelroVik.UI.Controls
         {
             base.OnPrintPage(sender, e);
         }
-        public PrintDocument PrintDocument { get { return signalListBox.PrintDocument; } }
+        public override PrintDocument PrintDocument { get { return signalListBox.PrintDocument; } }
 
         public override void Snapshot(string file)
         {

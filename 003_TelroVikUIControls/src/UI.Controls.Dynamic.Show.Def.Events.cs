@@ -133,6 +133,10 @@ namespace TelroVik.UI.Controls
         private string currentTerrainKey;
         private bool logTerrain;
         /// <summary>
+        /// The ready point under the mouse when the context menu opened; Clear terrain clears it.
+        /// </summary>
+        private LATLONGAndRealLength _terrainPoint;
+        /// <summary>
         /// Screen offset of the map origin; it is stored negated (see ScrollToPoint), so a larger
         /// value moves the map right or down.
         /// </summary>

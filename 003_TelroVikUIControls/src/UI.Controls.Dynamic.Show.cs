@@ -1447,8 +1447,7 @@ namespace TelroVik.UI.Controls
 
 
             // Enables Clear Terrain only when a ready point lies under the mouse.
-            Point point = Control.MousePosition;
-            point = new Point(point.X, Control.MousePosition.Y);
+            Point point = this.PointToClient(Control.MousePosition);
             for (int i = 0; i < _positionList.Count; i++)
             {
                 if (_positionList[i].Ready)
@@ -1469,6 +1468,7 @@ namespace TelroVik.UI.Controls
                         point.Y >= rect.Top && point.Y <= rect.Bottom)
                     {
                         clearTerrainToolStripMenuItem.Enabled = true;
+                        _terrainPoint = _positionList[i];
                         break;
                     }
                 }
@@ -1566,6 +1566,9 @@ namespace TelroVik.UI.Controls
 
         private void clearTerrainToolStripMenuItem_Click(object sender, EventArgs e)
         {
+            _terrainPoint.Terrain = string.Empty;
+            _terrainPoint.TerrainKey = string.Empty;
+            this.Invalidate();
         }
     }
 }

@@ -12,7 +12,7 @@ namespace TelroVik.Utility.Arithmetic
 
         /// <summary>
         /// Signed decimal degrees (S and W negative) to "zoneNumber zoneLetter easting northing",
-        /// easting and northing in whole metres.
+        /// easting and northing in metres, unrounded, in the current culture's number format.
         /// </summary>
         public string latLon2UTM(double latitude, double longitude)
         {
@@ -49,7 +49,7 @@ namespace TelroVik.Utility.Arithmetic
                 northing += 10000000;
             }
 
-            return zone + " " + letter + " " + (long)Math.Round(easting) + " " + (long)Math.Round(northing);
+            return zone + " " + letter + " " + easting + " " + northing;
         }
     }
 }

@@ -33,6 +33,7 @@ namespace TelroVik.Utility
         private LoadFileProgress _loadFileProgress;
         private LogFileStatusView _logFileStatusView;
         private DynamicShowView _dynamicShowView;
+        private StaticShowView _staticShowView;
         private ToolStripProgressBar _firmwareProgress;
         private StatusStrip _statusStrip;
         #endregion
@@ -47,11 +48,12 @@ namespace TelroVik.Utility
             _loadFileProgress = new LoadFileProgress();
             _logFileStatusView = new LogFileStatusView();
             _dynamicShowView = new DynamicShowView();
+            _staticShowView = new StaticShowView();
             _views = new BaseView[] { new SkyView(), new CNoSignalView(), new SignalView(), new SatelliteInfoView(),
                 new NavigationView(), new BitmapSpeedView(), new AltitudeView(), new NumericAltitudeView(),
                 new CompassView(), new BitmapCompassView(), new TimeView(), new BitmapTimeView(),
                 new NMEAOutputView(), new BinaryOutputView(), new DebugInformationView(), new NavDebugView(),
-                _dynamicShowView, new StaticShowView(), new ChatView(), _logFileStatusView };
+                _dynamicShowView, _staticShowView, new ChatView(), _logFileStatusView };
 
             _tabs = new TabControl();
             _tabs.Dock = DockStyle.Fill;
@@ -124,8 +126,10 @@ namespace TelroVik.Utility
                 CreateMenuItem("Upload &ephemeris...", delegate { OpenFile(delegate(string f) { SendCommand(NavCommandType.Other, UploadEphemeris.CreateFromFile(f)); }); })));
             menu.Items.Add(CreateMenuItem("&Map",
                 CreateMenuItem("&Save track...", delegate { SaveFile(_dynamicShowView.SaveData); }),
-                CreateMenuItem("&Load track...", delegate { OpenFile(_dynamicShowView.LoadData); }),
-                CreateMenuItem("Load &terrain keys...", delegate { OpenFile(_dynamicShowView.LoadAccelerateKeyForTerrain); })));
+                CreateMenuItem("&Load track...", delegate { OpenFile(LoadTrack); }),
+                CreateMenuItem("Load &terrain keys...", delegate { OpenFile(_dynamicShowView.LoadAccelerateKeyForTerrain); }),
+                CreateMenuItem("Zoom the scatter &in", delegate { _staticShowView.ZoomIn(); }),
+                CreateMenuItem("Zoom the scatter &out", delegate { _staticShowView.ZoomOut(); })));
             return menu;
         }
 
@@ -343,6 +347,15 @@ namespace TelroVik.Utility
                     dialog.Document.Print();
                 }
             }
+        }
+
+        /// <summary>
+        /// Loads a saved track into the map view and starts the view, which scrolls to the track.
+        /// </summary>
+        public void LoadTrack(string file)
+        {
+            _dynamicShowView.LoadData(file);
+            _dynamicShowView.Start();
         }
 
         public DynamicShowView DynamicShowView

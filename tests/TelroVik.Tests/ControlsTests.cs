@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -120,6 +122,29 @@ namespace TelroVik.Tests
         }
 
         [Fact]
+        public void PrintingTheSignalViewGivesTheSignalListsPage()
+        {
+            SignalView signal = new SignalView();
+            Bitmap page = new Bitmap(400, 500);
+            Play("views.nmea", DataType.NMEA, () =>
+            {
+                if (Field<SignalListBox>(signal, "signalListBox").Items.Count != 8)
+                {
+                    return false;
+                }
+                // The page the main window's print of its current view (a BaseView) gives.
+                using (Graphics g = Graphics.FromImage(page))
+                {
+                    g.Clear(Color.White);
+                    typeof(PrintDocument).GetMethod("OnPrintPage", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(((BaseView)signal).PrintDocument,
+                        new object[] { new PrintPageEventArgs(g, new Rectangle(50, 50, 300, 400), new Rectangle(0, 0, 400, 500), null) });
+                }
+                return true;
+            }, signal);
+            Assert.Contains(Enumerable.Range(0, 400 * 500), i => page.GetPixel(i % 400, i / 400).ToArgb() != Color.White.ToArgb());
+        }
+
+        [Fact]
         public void TextViewsShowTheSentencesTheyTake()
         {
             NMEAOutputView nmea = new NMEAOutputView();
@@ -161,17 +186,18 @@ namespace TelroVik.Tests
             DynamicShowView dynamic = new DynamicShowView();
             StaticShowView stat = new StaticShowView();
             string file = Path.GetTempFileName();
-            // 48°07.038'N 11°31.000'E is UTM 32U 687300 5332401.
+            // 48°07.038'N 11°31.000'E is UTM 32U 687299.58 5332401.25.
             Play("views.nmea", DataType.NMEA, () =>
             {
-                if (dynamic.IsEmpty || stat.OriginX != 687300)
+                if (dynamic.IsEmpty || stat.OriginX == 0)
                 {
                     return false;
                 }
                 dynamic.SaveData(file);
                 return true;
             }, dynamic, stat);
-            Assert.Equal(5332401, stat.OriginY);
+            Assert.Equal(687299.58, stat.OriginX, 2);
+            Assert.Equal(5332401.25, stat.OriginY, 2);
             string saved = File.ReadAllText(file);
             File.Delete(file);
             Assert.Contains("<UTCTime>12:35:19</UTCTime>", saved);

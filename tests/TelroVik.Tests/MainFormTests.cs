@@ -175,7 +175,7 @@ namespace TelroVik.Tests
         }
 
         [Fact]
-        public void SnapshotWritesAnImageAndTheTrackRoundTrips()
+        public void SnapshotWritesAnImageAndTheTrackRoundTripsAndShowsWhenLoaded()
         {
             string image = Path.GetTempFileName() + ".png";
             string track = Path.GetTempFileName();
@@ -195,6 +195,37 @@ namespace TelroVik.Tests
                 double[] saved = Latitudes(track);
                 Assert.True(saved.Length > 5);
                 Assert.Equal(saved, Latitudes(again), new Tolerance());
+            }
+            // In a fresh start the loaded track's point comes to the map's centre, where Clear
+            // terrain drops its tag.
+            File.WriteAllText(track, File.ReadAllText(track).Replace("<Terrain />", "<Terrain>Sand</Terrain>"));
+            using (MainForm form = new MainForm())
+            {
+                form.Show();
+                form.LoadTrack(track);
+                DynamicShowView map = form.DynamicShowView;
+                Find<TabControl>(form).SelectedTab = (TabPage)map.Parent;
+                Cursor.Position = map.PointToScreen(new Point(map.Width / 2, map.Height / 2));
+                map.ContextMenuStrip.Show(map, Point.Empty);
+                ToolStripItem clear = map.ContextMenuStrip.Items["clearTerrainToolStripMenuItem"];
+                Assert.True(clear.Enabled);
+                clear.PerformClick();
+                map.SaveData(again);
+                Assert.Equal(Regex.Matches(File.ReadAllText(track), "Sand").Count - 1, Regex.Matches(File.ReadAllText(again), "Sand").Count);
+            }
+        }
+
+        [Fact]
+        public void TheMapMenuZoomsTheScatter()
+        {
+            using (MainForm form = new MainForm())
+            {
+                StaticShowView scatter = Find<StaticShowView>(form);
+                ToolStripItemCollection map = ((ToolStripMenuItem)Find<MenuStrip>(form).Items[3]).DropDownItems;
+                map[3].PerformClick();
+                Assert.Equal(100.1, scatter.LargeRadius, 3);
+                map[4].PerformClick();
+                Assert.Equal(100, scatter.LargeRadius, 3);
             }
         }
 
