@@ -221,6 +221,43 @@ namespace TelroVik.Tests
         }
 
         [Fact]
+        public void ALoadedTrackShowsInAFreshStartAndClearTerrainDropsTheTagUnderTheMouse()
+        {
+            // track.xml holds one ready point, tagged Sand as every other entry of the file.
+            string track = Data("track.xml");
+            string again = Path.GetTempFileName();
+            using (MainForm form = new MainForm())
+            {
+                form.Show();
+                form.LoadTrack(track);
+                DynamicShowView map = form.DynamicShowView;
+                Find<TabControl>(form).SelectedTab = (TabPage)map.Parent;
+                // The started view scrolls the point to the map's centre.
+                Cursor.Position = map.PointToScreen(new Point(map.Width / 2, map.Height / 2));
+                map.ContextMenuStrip.Show(map, Point.Empty);
+                ToolStripItem clear = map.ContextMenuStrip.Items["clearTerrainToolStripMenuItem"];
+                Assert.True(clear.Enabled);
+                clear.PerformClick();
+                map.SaveData(again);
+                Assert.Equal(Regex.Matches(File.ReadAllText(track), "Sand").Count - 1, Regex.Matches(File.ReadAllText(again), "Sand").Count);
+            }
+        }
+
+        [Fact]
+        public void TheMapMenuZoomsTheScatter()
+        {
+            using (MainForm form = new MainForm())
+            {
+                StaticShowView scatter = Find<StaticShowView>(form);
+                ToolStripItemCollection map = ((ToolStripMenuItem)Find<MenuStrip>(form).Items[3]).DropDownItems;
+                map[3].PerformClick();
+                Assert.Equal(100.1, scatter.LargeRadius, 3);
+                map[4].PerformClick();
+                Assert.Equal(100, scatter.LargeRadius, 3);
+            }
+        }
+
+        [Fact]
         public void WrongEntriesGiveAnError()
         {
             using (MainForm form = new MainForm())
