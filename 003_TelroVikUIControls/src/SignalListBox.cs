@@ -510,6 +510,12 @@ namespace TelroVik.UI.Controls
             // The screen font is discarded before printing so ValueTextFont rebuilds a font sized
             // for the printed rows, and it is discarded again afterwards so the next paint builds
             // a screen-sized one.
+            // The page is drawn on a bitmap, 3 pixels to the 1/100 inch, and the bitmap into the
+            // margins: under Mono the printer's text lands at 100/72 of its place, off its rows.
+            Bitmap page = new Bitmap(e.MarginBounds.Width * 3, e.MarginBounds.Height * 3);
+            Graphics g = Graphics.FromImage(page);
+            g.ScaleTransform(3, 3);
+            g.TranslateTransform(-e.MarginBounds.Left, -e.MarginBounds.Top);
             lock (_fontLock)
             {
                 if (valueTextFont != null)
@@ -517,12 +523,12 @@ namespace TelroVik.UI.Controls
                     valueTextFont.Dispose();
                     valueTextFont = null;
                 }
-                ValueTextFont(e.Graphics, e.MarginBounds);
+                ValueTextFont(g, e.MarginBounds);
                 itemIndex = 0;
                 int top = e.MarginBounds.Top;
                 foreach (SignalListBoxitemData itemData in printItems)
                 {
-                    DrawItemEventArgs drawE = new DrawItemEventArgs(e.Graphics, this.Font,
+                    DrawItemEventArgs drawE = new DrawItemEventArgs(g, this.Font,
                         new Rectangle(e.MarginBounds.Left, top, e.MarginBounds.Width, itemData.ItemHeight),
                         itemIndex,
                         DrawItemState.Default);
@@ -536,6 +542,9 @@ namespace TelroVik.UI.Controls
                     valueTextFont = null;
                 }
             }
+            e.Graphics.DrawImage(page, e.MarginBounds);
+            g.Dispose();
+            page.Dispose();
             printItems.Clear();
         }
         #endregion
