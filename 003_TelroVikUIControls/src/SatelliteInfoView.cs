@@ -132,12 +132,12 @@ namespace TelroVik.UI.Controls
 			if (!IsRunning())
                 return;
 			// The list is rebuilt in full each cycle; stored slots that are still null are skipped
-			// below.
+			// below, and the stored GSV sentences are listed only while the data is NMEA.
 			satelliteInfoList.Items.Clear();
 
             foreach (GSVFormatter item in _gsvFormatter)
             {
-                if (item == null)
+                if (item == null || GlobalType.DataType != DataType.NMEA)
                     continue;
                 for (int index = 0; index < item.id_E_A_SNR_Lenght; index++)
 				{

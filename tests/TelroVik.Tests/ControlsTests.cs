@@ -209,6 +209,8 @@ namespace TelroVik.Tests
         {
             SatelliteInfoView satellites = new SatelliteInfoView();
             ListView table = Field<ListView>(satellites, "satelliteInfoList");
+            Play("views.nmea", DataType.NMEA, () => table.Items.Count == 8, satellites);
+            // The binary frame's rows alone: the NMEA stream's GSV rows are not listed after it.
             Play("views.bin", DataType.Binary, () => table.Items.Count == 2, satellites);
             Assert.Equal(new[] { "17", "270", "45", "40" }, table.Items[1].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(i => i.Text));
         }
