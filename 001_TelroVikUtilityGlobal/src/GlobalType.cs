@@ -17,20 +17,22 @@ namespace TelroVik.Utility.Global
     public static class GlobalType
     {
         /// <summary>
-        /// Initial IOType is SerialPort; both settings are process-wide and unsynchronized.
+        /// Initial DataType is NMEA and IOType is SerialPort; both settings are process-wide and unsynchronized.
         /// </summary>
         static GlobalType()
         {
             _dataType = DataType.NMEA;
             _ioType = IOType.SerialPort;
 
-            // Runs after the NMEA assignment, so DataType always starts as Unknown.
             CheckDataType();
         }
 
         static void CheckDataType()
         {
-            _dataType = DataType.Unknown;
+            if (_dataType != DataType.NMEA && _dataType != DataType.Binary)
+            {
+                _dataType = DataType.Unknown;
+            }
         }
 
         private static DataType _dataType;
