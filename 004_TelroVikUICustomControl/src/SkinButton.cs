@@ -92,7 +92,10 @@ namespace TelroVik.UI.CustomControl
             Rectangle rect = new Rectangle(0, 0, this.Width, this.Height);
             // Fills with BackColor first so transparent pixels of the image do not leave stale
             // content.
-            g.FillRectangle(new SolidBrush(this.BackColor), rect);
+            using (SolidBrush brush = new SolidBrush(this.BackColor))
+            {
+                g.FillRectangle(brush, rect);
+            }
             g.DrawImage(_currentBmp, rect, 0, 0, _currentBmp.Width, _currentBmp.Height, GraphicsUnit.Pixel);
         }
 
@@ -103,6 +106,17 @@ namespace TelroVik.UI.CustomControl
             {
                 // A null state image here makes OnPaint fall back to the standard button look.
                 _currentBmp = _downBmp;
+                this.Invalidate();
+            }
+        }
+
+        protected override void OnMouseUp(MouseEventArgs mevent)
+        {
+            base.OnMouseUp(mevent);
+            if (this.Enabled)
+            {
+                // Released over the button it shows the highlight image, elsewhere the normal one.
+                _currentBmp = this.ClientRectangle.Contains(mevent.Location) ? _highlightBmp : _normalBmp;
                 this.Invalidate();
             }
         }

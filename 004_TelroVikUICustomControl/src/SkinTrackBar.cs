@@ -45,8 +45,6 @@ namespace TelroVik.UI.CustomControl
             get { return _maximum; }
             set
             {
-                // Maximum equal to Minimum makes the divisor in CalThumbRect zero and throws on
-                // the next recalculation.
                 _maximum = value;
                 CalThumbRect();
                 this.Invalidate();
@@ -158,9 +156,9 @@ namespace TelroVik.UI.CustomControl
             {
                 if (_dragThumb)
                 {
-                    // Maps the cursor x to a value ignoring Minimum as an offset; e.g. width 249,
-                    // range 0..100, x 124 gives 124*100/249 = 49 by integer division.
-                    Value = (e.X) * (Maximum - Minimum) / this.Width;
+                    // Maps the cursor x to a value from Minimum; e.g. width 249, range 0..100,
+                    // x 124 gives 124*100/249 = 49 by integer division.
+                    Value = (e.X) * (Maximum - Minimum) / this.Width + Minimum;
                 }
             }
         }
@@ -186,8 +184,9 @@ namespace TelroVik.UI.CustomControl
             int imageWidth = _trackBarThumbImage.Width;
             int imageHeight = _trackBarThumbImage.Height;
 
-            // E.g. value 50, width 249, range 0..100 gives left 50*249/100 = 124.
-            int left = _pos * this.Width / (Maximum - Minimum);
+            // E.g. value 50, width 249, range 0..100 gives left 50*249/100 = 124; an empty range
+            // leaves the thumb at the left.
+            int left = Maximum == Minimum ? 0 : (_pos - Minimum) * this.Width / (Maximum - Minimum);
             left -= _point2Left; // 图片的位置考虑到指针是在最左边的，不太准确
             if (left < 0)
             {
