@@ -163,6 +163,10 @@ namespace TelroVik.UI.Controls
                 g.DrawLine(p, x1, y1, x2, y2);
                 g.RotateTransform(deltaDegree);
             }
+            s.Dispose();
+            p.Dispose();
+            font.Dispose();
+            f.Dispose();
             g.Restore(gState);
         }
 
@@ -174,6 +178,7 @@ namespace TelroVik.UI.Controls
             g.RotateTransform(360.0f * i / _maxHeight);
             Pen p = new Pen(Color.White, 20);
             g.DrawPolygon(p, new Point[4] { new Point(0, 0), new Point(100, 0), new Point(0, -600), new Point(-100, 0) });
+            p.Dispose();
             g.Restore(gState);
         }
         protected virtual void DrawLongPointer(Graphics g)
@@ -185,6 +190,7 @@ namespace TelroVik.UI.Controls
             g.RotateTransform(360.0f * i / (_maxHeight / 10));
             Pen p = new Pen(Color.White, 20);
             g.DrawPolygon(p, new Point[4] { new Point(0, 0), new Point(100, 0), new Point(0, -700), new Point(-100, 0) });
+            p.Dispose();
             g.Restore(gState);
         }
 
@@ -197,6 +203,8 @@ namespace TelroVik.UI.Controls
             pgb.CenterColor = Color.White;
             pgb.SurroundColors = new Color[] { Color.White };
             g.FillEllipse(pgb, r);
+            pgb.Dispose();
+            gp.Dispose();
         }
 
         protected virtual void DrawInfo(Graphics g)
@@ -219,6 +227,9 @@ namespace TelroVik.UI.Controls
             {   //右下角 画倍数
                 g.DrawString(s2, font, s, r, f);
             }
+            s.Dispose();
+            font.Dispose();
+            f.Dispose();
         }
         protected override void UpdateView()
         {

@@ -128,7 +128,10 @@ namespace TelroVik.UI.Controls
                 return;
             Rectangle rect = new Rectangle(0, 0, this.Width, Height);
 
-            g.FillRectangle(new SolidBrush(this.BackColor), rect);
+            using (SolidBrush brush = new SolidBrush(this.BackColor))
+            {
+                g.FillRectangle(brush, rect);
+            }
 
             // Puts the origin at the control's centre. With the scale below, the shorter side
             // spans 2000 units, from -1000 to +1000. For example, at 96 DPI and 400x300 pixels, f

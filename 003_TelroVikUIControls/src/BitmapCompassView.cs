@@ -38,6 +38,8 @@ namespace TelroVik.UI.Controls
                 _dialBrush.Dispose();
                 _dialBrush = null;
             }
+            if (_dialBmp == null)
+                return;
             // The texture is shifted by half the bitmap size, so the image lines up with a
             // rectangle that is centered on the origin.
             _dialBrush = new TextureBrush(_dialBmp);
@@ -76,6 +78,8 @@ namespace TelroVik.UI.Controls
                 _pointerBrush.Dispose();
                 _pointerBrush = null;
             }
+            if (_pointerBmp == null)
+                return;
             _pointerBrush = new TextureBrush(_pointerBmp);
             // The shift of Height minus VertCenterPoint lines the tiled texture up with a
             // rectangle whose top is at -VertCenterPoint. With the default of 49 and a 100-pixel

@@ -128,21 +128,29 @@ namespace TelroVik.UI.Controls
         {
             if (_dialImage == null)
                 return;
+            if (_dialBrush != null)
+                _dialBrush.Dispose();
             _dialBrush = CreateTextureBrush(_dialImage, new Point(_dialImage.Width / 2, _dialImage.Height / 2));
         }
 
         private void CreateHourHandTextureBrush()
         {
+           if (_hourHandBrush != null)
+               _hourHandBrush.Dispose();
            _hourHandBrush = CreateTextureBrush(_hourHandImage, _hourCenterPoint);
         }
 
         private void CreateMinuteHandTextureBrush()
         {
+            if (_minuteHandBrush != null)
+                _minuteHandBrush.Dispose();
             _minuteHandBrush = CreateTextureBrush(_minuteHandImage, _minuteCenterPoint);
         }
 
         private void CreateSecondHandTextureBrush()
         {
+            if (_secondHandBrush != null)
+                _secondHandBrush.Dispose();
             _secondHandBrush = CreateTextureBrush(_secondHandImage, _secondCenterPoint);
         }
 

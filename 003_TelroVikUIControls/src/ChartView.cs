@@ -72,10 +72,14 @@ namespace TelroVik.UI.Controls
 				// The strip holds digits 0 to 9 side by side in equal-width cells. For example,
 				// 200 px wide gives 20 px cells, and any remainder pixels are ignored.
 				int cellWidth = _numberBmp.Width / 10;
+				foreach (TextureBrush brush in _numberBrush)
+					brush.Dispose();
+				_numberBrush.Clear();
 				for (int i = 0; i < 10; i++)
 				{
 					Bitmap bmpNumber = _numberBmp.Clone(new Rectangle(i * cellWidth, 0, cellWidth, _numberBmp.Height), _numberBmp.PixelFormat);
 					TextureBrush brushNumber = new TextureBrush(bmpNumber);
+					bmpNumber.Dispose();
 					_numberBrush.Add(brushNumber);
 				}
 			}

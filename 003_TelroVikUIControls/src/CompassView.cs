@@ -188,7 +188,12 @@ namespace TelroVik.UI.Controls
                 g.DrawPolygon(p1, new Point[3] { new Point(0, 0), new Point(150, -150), new Point(0, -900) });
                 g.RotateTransform(90);
                 
+                p1.Dispose();
+                s1.Dispose();
+                s.Dispose();
             }
+            font.Dispose();
+            format.Dispose();
             g.Restore(state);
         }
 
@@ -207,6 +212,9 @@ namespace TelroVik.UI.Controls
                 Pen p1 = new Pen(s);
                 g.DrawPolygon(p1, new Point[3] { new Point(0, 0), new Point(150, -150), new Point(0, -600) });
                 g.RotateTransform(90);
+                p1.Dispose();
+                s1.Dispose();
+                s.Dispose();
             }
             g.Restore(state);
         }

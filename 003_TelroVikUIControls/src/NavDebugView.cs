@@ -120,12 +120,12 @@ namespace TelroVik.UI.Controls
 				return;
 			}
 
+			FileStream fs = null;
 			try
 			{
 				// Any failure, such as a non-numeric name or a duplicate number, ends loading at
-				// that line. Entries already added are kept. The streams are not closed on that
-				// path.
-				FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read);
+				// that line. Entries already added are kept, and the catch closes the file.
+				fs = new FileStream(path, FileMode.Open, FileAccess.Read);
 				StreamReader sr = new StreamReader(fs);
 
 				while (!sr.EndOfStream)
@@ -158,6 +158,10 @@ namespace TelroVik.UI.Controls
 			}
 			catch (Exception)
 			{
+				if (fs != null)
+				{
+					fs.Close();
+				}
 			}
 		}
 

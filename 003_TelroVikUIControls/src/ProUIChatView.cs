@@ -121,6 +121,7 @@ ClientRectangle.Bottom - fontSize.Height - 2));
                     new Point(currentPoint.X + 10, currentPoint.Y));
                 }
             }
+            penDash.Dispose();
             
         }
 

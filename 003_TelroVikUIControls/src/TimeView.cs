@@ -259,6 +259,7 @@ namespace TelroVik.UI.Controls
                 // before the hands are drawn. No Save/Restore is needed here.
                 g.RotateTransform(6);
             }
+            brush.Dispose();
         }
 
         /// <summary>
@@ -286,6 +287,7 @@ namespace TelroVik.UI.Controls
             points[2] = new Point(0, -600);
             points[3] = new Point(-100, 0);
             g.DrawPolygon(p, points);
+            p.Dispose();
 
             g.Restore(gs);
         }
@@ -313,6 +315,7 @@ namespace TelroVik.UI.Controls
             points[2] = new Point(0, -700);
             points[3] = new Point(-50, 0);
             g.DrawPolygon(p, points);
+            p.Dispose();
 
             g.Restore(gs);
         }
@@ -332,6 +335,7 @@ namespace TelroVik.UI.Controls
             Pen p = new Pen(this.SecondPointerLineColor, SecondPointerLineWidth);
 
             g.DrawLine(p, 0, 0, 0, -800);
+            p.Dispose();
             g.Restore(gs);
         }
         #endregion
