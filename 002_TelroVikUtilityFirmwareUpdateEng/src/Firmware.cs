@@ -363,12 +363,11 @@ namespace TelroVik.Utility.FirmwareUpdateEngine
                 this.RaiseProgress((int)(50 + input.Position * 100 / input.Length / 2));
                 if (length > 0)
                 {
-                    // Sends the current code_addr before every block. Its own result is not
-                    // checked, so a failed address set is only caught if the following begin or
-                    // write handshake fails.
-                    step3_codeaddr_command();
+                    // Sends the current code_addr before every block; a failed address set or
+                    // begin ends the load as failed, as a failed write does.
+                    returnInt = step3_codeaddr_command();
                     Thread.Sleep(1);
-                    if (step3_command_begin() > 0)
+                    if (returnInt > 0 && step3_command_begin() > 0)
                     {
 
                         WriteByte(0x43); // C
@@ -400,6 +399,11 @@ namespace TelroVik.Utility.FirmwareUpdateEngine
                             returnInt = 0;
                             break;
                         }
+                    }
+                    else
+                    {
+                        returnInt = 0;
+                        break;
                     }
                 }
             }

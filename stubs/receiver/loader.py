@@ -8,10 +8,15 @@ Stage 2: each command starts with '$', echoed '$'; 'B' + base(4) -> 'B'; 'A' + c
 The flashed image, from the base address on, is written to image_path after every 'E' and 'C',
 before the answer, so it is complete when the program has its last answer.
 receiver.py enters it on the program's firmware-update command (step 1); it then waits for '?'.
+A test may set TELROVIK_LOADER_REFUSE to numbers, e.g. "7,14": those stage-2 '$' (counted from 1
+over the stand-in's life) are not answered, as by a loader that missed them.
 """
 import os
 import select
 import struct
+
+_refuse = [int(n) for n in os.environ.get("TELROVIK_LOADER_REFUSE", "").split(",") if n]
+_begins = 0
 
 
 def _read(fd, n):
@@ -39,6 +44,7 @@ def _write_image(image_path, base, flash):
 
 def run(fd, image_path):
     """Runs the loader on the pty master fd after the command that starts it; returns after "D"."""
+    global _begins
     while _read(fd, 1) != b"?":
         pass
     os.write(fd, b"!")
@@ -54,6 +60,9 @@ def run(fd, image_path):
     flash = {}
     while True:
         if _read(fd, 1) != b"$":
+            continue
+        _begins += 1
+        if _begins in _refuse:
             continue
         os.write(fd, b"$")
         command = _read(fd, 1)

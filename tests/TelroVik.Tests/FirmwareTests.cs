@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.IO.Ports;
+using System.Linq;
+using System.Threading;
 using TelroVik.Utility.FirmwareUpdateEngine;
 using TelroVik.Utility.IO;
 using Xunit;
@@ -35,6 +37,44 @@ namespace TelroVik.Tests
             {
                 port.Open();
                 Assert.False(new Firmware(port).Update(log, 115200));
+            }
+        }
+
+        [Fact]
+        public void Update_BlockHandshakeRefused_ReturnsFalseAndARetryFlashesFromTheBase()
+        {
+            // The loader leaves stage 2's '$' 7 (second block's write) and 14 (second block's
+            // address, on the retry) unanswered; '$' 8 and 15 are the "$D" that ends each failed run.
+            string image = Path.GetTempFileName();
+            string file = Path.GetTempFileName();
+            byte[] bytes = Enumerable.Range(0, 1024).Select(i => (byte)(i * 7)).ToArray();
+            File.WriteAllBytes(file, bytes);
+            Environment.SetEnvironmentVariable("TELROVIK_LOADER_REFUSE", "7,14");
+            try
+            {
+                using (new ReceiverStandIn(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "play.nmea"), false, image))
+                using (SerialPort port = new SerialPort(SerialPortIO.PortName, 115200) { ReadTimeout = 50 })
+                {
+                    port.Open();
+                    Firmware firmware = new Firmware(port);
+                    Func<bool> update = delegate
+                    {
+                        port.Write("$PNAWS,FWU,1\r\n");
+                        Thread.Sleep(500);
+                        port.DiscardInBuffer();
+                        bool done = firmware.Update(file, 115200);
+                        port.Write("$D");
+                        return done;
+                    };
+                    Assert.False(update());
+                    Assert.False(update());
+                    Assert.True(update());
+                    Assert.Equal(bytes, File.ReadAllBytes(image));
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TELROVIK_LOADER_REFUSE", null);
             }
         }
     }
