@@ -355,9 +355,9 @@ namespace TelroVik.Utility.Play
                     Thread.Sleep(SerialPortIO.ReadTimeOut + 100);
                     try
                     {
-                        // The join is bounded at 100 ms and the reference is dropped either way,
-                        // so a thread that is still running, or never started, is abandoned.
-                        _readThread.Join(100);
+                        // The join waits out the thread's sleep of SleepTime, so the thread has
+                        // ended before its reference is dropped; one never started throws here.
+                        _readThread.Join(SleepTime + 100);
                     }
                     catch (Exception) { }
                     _readThread = null;
@@ -375,7 +375,7 @@ namespace TelroVik.Utility.Play
                     }
                     try
                     {
-                        _decodeThread.Join(100);
+                        _decodeThread.Join(SleepTime + 100);
                         _decodeThread = null;
                     }
                     catch (Exception) { }

@@ -135,6 +135,38 @@ namespace TelroVik.Tests
         }
 
         /// <summary>
+        /// Stop at one entry a second, then Start: Stop ends the first run's threads, which sleep a
+        /// second between entries, so they do not play along with the second run.
+        /// </summary>
+        [Fact]
+        public void FilePlayback_StopThenStartAtASlowSpeed_PlaysFileOnce()
+        {
+            FilePlayback playback = NewFilePlayback("play.nmea", DataType.NMEA);
+            playback.SpeedLevel = 1;
+            try
+            {
+                playback.Start();
+                Assert.True(WaitFor(() => _events.Count(e => e.Data != null) >= 1));
+                playback.Stop();
+                lock (_events)
+                {
+                    _events.Clear();
+                }
+
+                playback.SpeedLevel = FilePlayback._speedLevels.Length - 1;
+                playback.Start();
+                Assert.True(WaitFor(Stopped));
+                Thread.Sleep(1500);
+                Assert.Equal(File.ReadAllBytes(DataFile("play.nmea")), Delivered());
+                Assert.Single(_events, e => e.Status == PlaybackStatus.Stop);
+            }
+            finally
+            {
+                playback.Stop();
+            }
+        }
+
+        /// <summary>
         /// LoadFileProgress loads ahead with PreStart; the Play button then calls Start.
         /// </summary>
         [Fact]
