@@ -60,7 +60,12 @@ namespace TelroVik.Utility.Play
             if (_readThread == null || _readThread.ThreadState != ThreadState.Unstarted)
             {
                 _decodeBaseList.Clear();
-                PreStart();
+                if (!PreStart())
+                {
+                    _play = false;
+                    _stop = true;
+                    return false;
+                }
             }
 
             // Called again so the read thread exists; the decode thread is already running and is
