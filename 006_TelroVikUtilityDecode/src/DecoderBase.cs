@@ -286,16 +286,16 @@ namespace TelroVik.Utility.Decode
                     {
                         if (dataQueue.Count == 0)
                         {
-                            // Sleeping inside the lock holds off the background reader for 5 ms at
-                            // a time while the queue is empty.
+                            // Waiting on the queue releases the lock for those 5 ms, so the
+                            // background reader can fill the queue meanwhile.
                             if (DateTime.Now - dtNow >= new TimeSpan(0, 0, 0, 2, 0))
                             {
-                                Thread.Sleep(5);
+                                Monitor.Wait(dataQueue, 5);
                                 break;
                             }
                             else
                             {
-                                Thread.Sleep(5);
+                                Monitor.Wait(dataQueue, 5);
                                 continue;
                             }
                         }
