@@ -228,7 +228,9 @@ namespace TelroVik.Utility.Decode
                 }
             }
             catch (Exception)
-            {}
+            {
+                sentence = string.Empty;
+            }
             return sentence;
         }
         #endregion
