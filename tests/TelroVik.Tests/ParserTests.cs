@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using TelroVik.Utility.Parser.Binary;
@@ -30,6 +31,7 @@ namespace TelroVik.Tests
             Assert.Equal("12311.12", gll.GetLongitude(ref ew));
             Assert.Equal("W", ew);
             Assert.Equal("225444", gll.UTCOfPos);
+            Assert.Equal(GLLStatus.A, gll.Status);
 
             GSAFormatter gsa = (GSAFormatter)NMEAParser.Decode("$GPGSA,A,3,04,05,,09,12,,,24,,,,,2.5,1.3,2.1*39");
             Assert.Equal(3, gsa.Space);
@@ -47,6 +49,7 @@ namespace TelroVik.Tests
             RMCFormatter rmc = (RMCFormatter)NMEAParser.Decode("$GPRMC,123519,A,4807.038,N,01131.000,E,022.4,084.4,230394,003.1,W,A*07");
             Assert.Equal("4807.038", rmc.GetLatitude(ref ns));
             Assert.Equal(22.4f, rmc.Speed);
+            Assert.Equal(new DateTime(2000, 6, 15), NMEAFormatterBase.FormatDate("150600"));
 
             VTGFormatter vtg = (VTGFormatter)NMEAParser.Decode("$GPVTG,054.7,T,034.4,M,005.5,N,010.2,K,,,,,A*25");
             Assert.Equal(10.2f, vtg.SpeedOverGroundK);
@@ -88,6 +91,50 @@ namespace TelroVik.Tests
             RMCFormatter rmc = (RMCFormatter)NMEAParser.Decode(rmcText);
             NMEAParser.Encode(rmc);
             Assert.Equal(rmcText + "\r\n", rmc.Sentence);
+        }
+
+        [Fact]
+        public void DecodedGsaAndGsvEncodeWithTheirOwnFields()
+        {
+            GSAFormatter gsa = (GSAFormatter)NMEAParser.Decode("$GPGSA,A,3,04,05,,09,12,,,24,,,,,2.5,1.3,2.1*39");
+            Assert.Equal(5, gsa.SatelliteIDCount);
+            NMEAParser.Encode(gsa);
+            Assert.StartsWith("$GPGSA,A,3,4,5,9,12,24,2.5,1.3,2.1*", gsa.Sentence);
+            string first = gsa.Sentence;
+            NMEAParser.Encode(gsa);
+            Assert.Equal(first, gsa.Sentence);
+
+            string gsvText = "$GPGSV,2,1,08,01,40,083,46,02,17,308,41,12,07,344,39,14,22,228,45*75";
+            GSVFormatter gsv = (GSVFormatter)NMEAParser.Decode(gsvText);
+            Assert.Equal(4, gsv.id_E_A_SNR_Lenght);
+            NMEAParser.Encode(gsv);
+            Assert.Equal(gsvText + "\r\n", gsv.Sentence);
+        }
+
+        [Fact]
+        public void NumbersKeepTheirDotUnderACommaCulture()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                RMCFormatter rmc = new RMCFormatter();
+                rmc.Speed = 22.4f;
+                rmc.CourceOverGround = 84.4f;
+                rmc.MagneticVar = 3.1f;
+                string ew = null;
+                Assert.Equal("22.4 84.4 3.1", rmc.SpeedString + " " + rmc.CourceOverGroundString + " " + rmc.GetMagneticVar(ref ew));
+
+                float minutes = 0f;
+                Assert.Equal(48, NMEAFormatterBase.SplitLatitudeAndTime("4807.038", ref minutes));
+                Assert.Equal(7.038f, minutes);
+                Assert.Equal(11, NMEAFormatterBase.SplitLongitude("01131.500", ref minutes));
+                Assert.Equal(31.5f, minutes);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
@@ -164,6 +211,8 @@ namespace TelroVik.Tests
                 w.Write(545f); w.Write((byte)3); w.Write(90f); w.Write(36.5f);
             }));
             PositionInformation pos = (PositionInformation)BinaryParser.Decode(position);
+            // A frame cut short before its type byte.
+            Assert.Null(BinaryParser.Decode(position.Take(5).ToArray()));
             Assert.True(pos.IsValid());
             Assert.Equal(2100, pos._gpsWeek);
             Assert.Equal(new object[] { (byte)12, (byte)34, 56f }, new object[] { pos._hourOfUTCTime, pos._minuteOfUTCTime, pos._secondOfUTCTime });

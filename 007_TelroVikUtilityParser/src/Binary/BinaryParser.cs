@@ -9,9 +9,8 @@ namespace TelroVik.Utility.Parser.Binary
 	{
 		public static BaseFormatter Decode(byte[] sentence)
 		{
-			// Null or empty input returns null. The checks that follow still read offsets 1 and 5,
-			// so input shorter than 6 bytes throws IndexOutOfRangeException.
-			if (sentence == null || sentence.Length <= 0)
+			// Null input, or input too short to hold the type byte at offset 5, returns null.
+			if (sentence == null || sentence.Length < 6)
 			{
 				return null;
 			}

@@ -25,6 +25,7 @@ namespace TelroVik.Utility.Parser.Binary
                   taskId = (byte)((_messageSentence[index++] & 0xf0) >> 4);
                   errNo = MakeUShort(_messageSentence[index++], _messageSentence[index++]);
 
+                  debugString = string.Empty;
                   for (int i = index; i < _messageSentence.Length - 4; i++)
                   {
                         debugString += Convert.ToChar(_messageSentence[i]);

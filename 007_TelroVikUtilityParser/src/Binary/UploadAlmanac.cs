@@ -120,7 +120,7 @@ namespace TelroVik.Utility.Parser.Binary
 				throw new FileNotFoundException(file + "not found");
 			}
 			UploadAlmanac result;
-			using (FileStream fileStream = new FileStream(file, FileMode.Open))
+			using (FileStream fileStream = new FileStream(file, FileMode.Open, FileAccess.Read))
 			{
 				UploadAlmanac fileHeader = new UploadAlmanac();
 				fileStream.Seek(6L, SeekOrigin.Begin);

@@ -119,7 +119,7 @@ namespace TelroVik.Utility.Parser.Binary
 				throw new FileNotFoundException(file + "not found");
 			}
 			UploadEphemeris result;
-			using (FileStream fileStream = new FileStream(file, FileMode.Open))
+			using (FileStream fileStream = new FileStream(file, FileMode.Open, FileAccess.Read))
 			{
 				UploadEphemeris fileHeader = new UploadEphemeris();
 				fileStream.Seek(6L, SeekOrigin.Begin);

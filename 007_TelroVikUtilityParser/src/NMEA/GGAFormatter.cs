@@ -139,7 +139,7 @@ namespace TelroVik.Utility.Parser.NMEA
 			set
 			{
 				this._horzDilutionOfPrecision = value;
-				this._fields[8] = Convert.ToString(this._horzDilutionOfPrecision);
+				this._fields[8] = Convert.ToString(this._horzDilutionOfPrecision, System.Globalization.CultureInfo.InvariantCulture);
 			}
 		}
 
@@ -179,7 +179,7 @@ namespace TelroVik.Utility.Parser.NMEA
 			set
 			{
 				this._geoid = value;
-				this._fields[9] = Convert.ToString(this._geoid);
+				this._fields[9] = Convert.ToString(this._geoid, System.Globalization.CultureInfo.InvariantCulture);
 			}
 		}
 
@@ -222,7 +222,7 @@ namespace TelroVik.Utility.Parser.NMEA
 			set
 			{
 				this._geoidalSeparation = value;
-				this._fields[11] = Convert.ToString(this._geoidalSeparation);
+				this._fields[11] = Convert.ToString(this._geoidalSeparation, System.Globalization.CultureInfo.InvariantCulture);
 			}
 		}
 
@@ -247,7 +247,7 @@ namespace TelroVik.Utility.Parser.NMEA
 			set
 			{
 				this._ageOfDifferentialGPSData = value;
-				this._fields[13] = Convert.ToString(this._ageOfDifferentialGPSData);
+				this._fields[13] = Convert.ToString(this._ageOfDifferentialGPSData, System.Globalization.CultureInfo.InvariantCulture);
 			}
 		}
 

@@ -71,9 +71,9 @@ namespace TelroVik.Utility.Parser.NMEA
         {
             get
             {
-                // Runs only for a negative cached value; starting from V, the field text is never
-                // consulted unless Status has been set to something negative.
-                if (_status < 0)
+                // V stands for "not yet read", so the field text is parsed while the cached value
+                // is V.
+                if (_status == GLLStatus.V)
                 {
                     // A status other than "A" or "V" leaves the cached value unchanged.
                     switch (_fields[6])

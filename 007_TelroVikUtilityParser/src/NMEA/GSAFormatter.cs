@@ -166,7 +166,7 @@ namespace TelroVik.Utility.Parser.NMEA
             set 
             { 
                 _PDOP = value;
-                _fields[_fields.Length - 3] = _PDOP.ToString();
+                _fields[_fields.Length - 3] = _PDOP.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 
@@ -192,7 +192,7 @@ namespace TelroVik.Utility.Parser.NMEA
             set
             {
                 _HDOP = value;
-                _fields[_fields.Length - 2] = _HDOP.ToString();
+                _fields[_fields.Length - 2] = _HDOP.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 
@@ -210,7 +210,7 @@ namespace TelroVik.Utility.Parser.NMEA
             set
             {
                 _VDOP = value;
-                _fields[_fields.Length - 1] = _VDOP.ToString();
+                _fields[_fields.Length - 1] = _VDOP.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 
@@ -224,12 +224,12 @@ namespace TelroVik.Utility.Parser.NMEA
         {
             // oldFields is the same array as _fields, so this copy does nothing; the resize must
             // not change the array oldFields points to, because the last loop reads the DOP values
-            // back from indexes 3 to 5.
+            // back from its last three fields.
             string[] oldFields = _fields;
             _fields.CopyTo(oldFields, 0);
-            // The array grows by one slot per ID; with 6 fields and 4 IDs it becomes 10, and the
-            // IDs go at indexes 3 to 6.
-            _fields = ResizeArray((ushort)(_fields.Length + _satelliteIDs.Count), _fields);
+            // The header, mode, fix and three DOP fields plus one slot per ID; with 4 IDs it
+            // becomes 10, and the IDs go at indexes 3 to 6. IDs still in the fields are read first.
+            _fields = ResizeArray((ushort)(6 + SatelliteIDCount), _fields);
             for (int i = 0; i < 3; i++)
             {
                 _fields[i] = oldFields[i];
@@ -242,7 +242,7 @@ namespace TelroVik.Utility.Parser.NMEA
 
             for (int i = 0; i < 3; i++)
             {
-                _fields[_fields.Length - 3 + i] = oldFields[i + 3];
+                _fields[_fields.Length - 3 + i] = oldFields[oldFields.Length - 3 + i];
             }
 
             base.Encode();

@@ -235,9 +235,9 @@ namespace TelroVik.Utility.Parser.NMEA
         public override void Encode()
         {
             string[] oldFields = _fields;
-            // Every satellite adds four slots; the header at 0 to 3 is copied from the old array,
-            // and satellite i is written at 4+4i.
-            _fields = ResizeArray((ushort)(_fields.Length + _idElAzSNR.Length * 4), _fields);
+            // The header at 0 to 3 is copied from the old array, then four slots per satellite
+            // (satellites still in the fields are read first), and satellite i is written at 4+4i.
+            _fields = ResizeArray((ushort)(4 + id_E_A_SNR_Lenght * 4), _fields);
             for (int i = 0; i < 4; i++)
             {
                 _fields[i] = oldFields[i];

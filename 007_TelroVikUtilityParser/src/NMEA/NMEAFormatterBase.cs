@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace TelroVik.Utility.Parser.NMEA
 {
@@ -46,7 +47,7 @@ namespace TelroVik.Utility.Parser.NMEA
 		public string[] ResizeArray(ushort size, string[] src)
 		{
 			string[] resized = new string[(int)size];
-			Array.Copy(src, resized, this._fields.Length);
+			Array.Copy(src, resized, Math.Min(src.Length, (int)size));
 			return resized;
 		}
 
@@ -369,7 +370,7 @@ namespace TelroVik.Utility.Parser.NMEA
 		}
 
 		/// <summary>
-		/// Reads ddmmyy. The two-digit year is passed as is, so "010120" becomes year 20, not 2020.
+		/// Reads ddmmyy. The two-digit year is taken as 20yy, so "010120" becomes 2020-01-01.
 		/// </summary>
 		public static DateTime FormatDate(string date)
 		{
@@ -381,7 +382,7 @@ namespace TelroVik.Utility.Parser.NMEA
 			{
 				int day = Convert.ToInt32(date.Substring(0, 2));
 				int month = Convert.ToInt32(date.Substring(2, 2));
-				int year = Convert.ToInt32(date.Substring(4, 2));
+				int year = 2000 + Convert.ToInt32(date.Substring(4, 2));
 				return new DateTime(year, month, day);
 			}
 			catch (OverflowException)
@@ -408,7 +409,7 @@ namespace TelroVik.Utility.Parser.NMEA
 			try
 			{
 				result = Convert.ToInt32(latitude.Substring(0, 2));
-				time = Convert.ToSingle(latitude.Substring(2, latitude.Length - 2));
+				time = Convert.ToSingle(latitude.Substring(2, latitude.Length - 2), CultureInfo.InvariantCulture);
 			}
 			catch (OverflowException)
 			{
@@ -433,7 +434,7 @@ namespace TelroVik.Utility.Parser.NMEA
 			try
 			{
 				result = Convert.ToInt32(longitude.Substring(0, 3));
-				time = Convert.ToSingle(longitude.Substring(3, longitude.Length - 3));
+				time = Convert.ToSingle(longitude.Substring(3, longitude.Length - 3), CultureInfo.InvariantCulture);
 			}
 			catch (OverflowException)
 			{

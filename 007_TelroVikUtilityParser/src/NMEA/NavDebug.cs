@@ -92,8 +92,7 @@ namespace TelroVik.Utility.Parser.NMEA
                     {
                         string errNoStr = _parent.Fields()[3];
                         // The text is padded with zeros to 8 characters, and then characters 6 to
-                        // 7 come before characters 4 to 5 of the raw field. For "0102ABCD" the
-                        // result is CDAB.
+                        // 7 come before characters 4 to 5. For "0102ABCD" the result is CDAB.
                         if (errNoStr.Length < 8)
                         {
                             int addCount = 8 - errNoStr.Length;
@@ -102,10 +101,7 @@ namespace TelroVik.Utility.Parser.NMEA
                                 errNoStr = errNoStr.Insert(0, "0");
                             }
                         }
-                        errNoStr = errNoStr.Substring(6, 2);
-                        // This reads the unpadded field, so a raw value shorter than 6 characters
-                        // throws, and the error number stays 0.
-                        errNoStr += (_parent.Fields()[3].Substring(4, 2));
+                        errNoStr = errNoStr.Substring(6, 2) + errNoStr.Substring(4, 2);
                         errNo = System.Convert.ToUInt16(errNoStr, 16);
                     }
                     catch (System.Exception)

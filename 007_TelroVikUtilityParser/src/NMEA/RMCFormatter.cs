@@ -129,7 +129,7 @@ namespace TelroVik.Utility.Parser.NMEA
             set 
             { 
                 _speed = value;
-                _fields[7] = _speed.ToString();
+                _fields[7] = _speed.ToString(System.Globalization.CultureInfo.InvariantCulture);
             } 
         }
 
@@ -154,7 +154,7 @@ namespace TelroVik.Utility.Parser.NMEA
             set 
             { 
                 _courseOverGround = value;
-                _fields[8] = _courseOverGround.ToString();
+                _fields[8] = _courseOverGround.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 
@@ -188,7 +188,7 @@ namespace TelroVik.Utility.Parser.NMEA
             set 
             { 
                 _magneticVar = value; 
-                _fields[10] = _magneticVar.ToString();
+                _fields[10] = _magneticVar.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 

@@ -20,11 +20,7 @@ namespace TelroVik.Utility.Parser.NMEA
             ResizeFields(13, "$GPVTG");
         }
 
-        /// <summary>
-        /// unit is not a ref parameter, so the caller never sees the unit letter; only the course
-        /// text is returned.
-        /// </summary>
-        public string GetCourseOverGroundT(string unit)
+        public string GetCourseOverGroundT(ref string unit)
         {
             unit = _fields[2];
             return _fields[1];
@@ -47,7 +43,7 @@ namespace TelroVik.Utility.Parser.NMEA
                 // change together.
                 _fields[2] = "T";
                 _courseOverGroundT = value;
-                _fields[1] = _courseOverGroundT.ToString();
+                _fields[1] = _courseOverGroundT.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 
@@ -75,7 +71,7 @@ namespace TelroVik.Utility.Parser.NMEA
             {
                 _fields[4] = "M";
                 _courseOverGroundM = value;
-                _fields[3] = _courseOverGroundM.ToString();
+                _fields[3] = _courseOverGroundM.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 
@@ -101,7 +97,7 @@ namespace TelroVik.Utility.Parser.NMEA
             {
                 _fields[6] = "N";
                 _speedOverGroundN = value;
-                _fields[5] = _speedOverGroundN.ToString();
+                _fields[5] = _speedOverGroundN.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 
@@ -126,7 +122,7 @@ namespace TelroVik.Utility.Parser.NMEA
             {
                 _fields[8] = "K";
                 _speedOverGroundK = value;
-                _fields[7] = _speedOverGroundK.ToString();
+                _fields[7] = _speedOverGroundK.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 
