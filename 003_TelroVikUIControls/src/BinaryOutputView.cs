@@ -276,7 +276,6 @@ namespace TelroVik.UI.Controls
                 if (args.Data is BinaryFormatterBase)
                 {
                     BinaryFormatterBase binaryFormatterBase = args.Data as BinaryFormatterBase;
-                    int startIndex = binaryTextBox.TextLength;
 
                     Color textColor = this.ForeColor;
 
@@ -413,8 +412,8 @@ namespace TelroVik.UI.Controls
                         }
                     }
 
-                    // Taken after trimming, so the colour is applied to the newly appended text
-                    // only.
+                    // Taken after trimming, so the colour and the message's range cover the newly
+                    // appended text only.
                     int beginlength = binaryTextBox.TextLength;
 
                     byte[] allBytes = binaryFormatterBase.MessageSentence();
@@ -440,7 +439,7 @@ namespace TelroVik.UI.Controls
                     // against it with <=.
                     int endLength = binaryTextBox.TextLength - 1;
 
-                    binaryDataLineInfoList.Add(new BinaryDataChanRange(startIndex, endLength, binaryFormatterBase));
+                    binaryDataLineInfoList.Add(new BinaryDataChanRange(beginlength, endLength, binaryFormatterBase));
 
                     // makes the textbox scroll to the newest appended data , when reading from a file
                     if (GlobalType.IOType == IOType.File)

@@ -249,6 +249,7 @@ namespace TelroVik.UI.Controls
                     if (Convert.ToInt16(strArray[2]) == 3 && strArray[3].Length != 0 &&
                        Convert.ToInt16(strArray[3]) >= 200)
                     {
+                        Array.Clear(NotGPSSA, 0, NotGPSSA.Length);
                         while (i - 3 < NotGPSSA.Length && i < strArray.Length && strArray[i].Length != 0)
                         {
                             NotGPSSA[i - 3] = strArray[i];

@@ -174,9 +174,9 @@ namespace TelroVik.UI.Controls
 			// displays as 0.00.
 			if (geoidShow >= -0.01 && geoidShow <= 0.01) geoidShow = 0;
 			int cellWidth = _numberBmp.Width / 10;				//单位宽度
-			// "F" uses the culture's default decimal digits, normally two. For example, 1234.5 m
-			// becomes "1234.50", which is seven cells.
-			string dataShow = string.Format("{0:F}", geoidShow);
+			// "F" in the invariant culture gives two decimal digits after a '.', the character the
+			// dot image is drawn for. For example, 1234.5 m becomes "1234.50", which is seven cells.
+			string dataShow = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:F}", geoidShow);
 			SizeF sf = g.MeasureString(altUinity, Font);		//单位单词的大小
 			int cellCount = dataShow.Length;					//数字的文本长度
 			// The sign is stripped so that each remaining character maps to a digit cell.

@@ -303,7 +303,7 @@ namespace TelroVik.UI.Controls
                     }
 
                     // This is captured before the append so that the colour selection starts at
-                    // the new sentence.
+                    // the new sentence; a trim below moves it back by the removed length.
                     Int32 lastCharIndex = textBox.TextLength;
                     textBox.AppendText(nmeaFormatter.Sentence);
                     // Each sentence ends its own line, so Lines.Length tracks the sentence count.
@@ -315,8 +315,8 @@ namespace TelroVik.UI.Controls
                         Int32 count = textBox.Lines.Length - maxSentenceInView;
                         if (count < maxToDeleteOneTime)
                             count = maxToDeleteOneTime;
-                        Int32 charIndex = textBox.Find((String)textBox.Lines[count]);
-                        // When the search gives 0 or -1, no text is removed.
+                        Int32 charIndex = textBox.GetFirstCharIndexFromLine(count);
+                        // The lines before line count are removed; -1 (no such line) removes nothing.
                         if (charIndex > 0)
                         {
                             textBox.Select(0, charIndex);
@@ -327,6 +327,7 @@ namespace TelroVik.UI.Controls
                                 textBox.ReadOnly = false;
                                 textBox.SelectedText = "";
                                 textBox.ReadOnly = true;
+                                lastCharIndex -= charIndex;
                             }
                         }
                     }

@@ -196,6 +196,15 @@ namespace TelroVik.UI.Controls
 					{
 						NavDebug navDebug = navParser.NavMessage as NavDebug;
 
+						// Levels outside the filter are neither listed nor logged.
+						lock (levelFilter)
+						{
+							if (!levelFilter.Contains(navDebug.TrcLevel))
+							{
+								return;
+							}
+						}
+
 						// Seven cells: error number, time, module, level, task, description and
 						// extra text. Their order must match the seven column headers and the
 						// format string below.
@@ -233,6 +242,14 @@ namespace TelroVik.UI.Controls
 				if (args.Data is DebugDataInformation)
 				{
 					DebugDataInformation navDebug = args.Data as DebugDataInformation;
+
+					lock (levelFilter)
+					{
+						if (!levelFilter.Contains(navDebug.trcLevel))
+						{
+							return;
+						}
+					}
 
 					ContainerListViewItem listViewItem = new ContainerListViewItem();
 					listViewItem.Text = Convert.ToString(navDebug.errNo, 10);

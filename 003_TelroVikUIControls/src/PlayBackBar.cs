@@ -382,12 +382,13 @@ namespace TelroVik.UI.Controls
                     {
                         //此時應該是暫停界面
 
-                        btnPlay.Enabled = true;
-                        btnPlay.Visible = true;
+                        btnPlay.Enabled = false;
+                        btnPlay.Visible = false;
 
-                        btnPause.Visible = false;
-                        btnPause.Enabled = false;
+                        btnPause.Visible = true;
+                        btnPause.Enabled = true;
                         btnPlay.Text = Resource.Pause;
+                        btnStop.Enabled = true;
                     }
                     else if (_playBack.IsPause)
                     {

@@ -151,6 +151,10 @@ namespace TelroVik.UI.Controls
                             return;
                         }
                         UpdateView();
+                        // A view that is not running shows nothing of the set; it is dropped all the
+                        // same, so the next cycle starts from its first sentence.
+                        _gsvFormatter.Clear();
+                        _gsaFormatter = null;
                     }
                 }
                 else if (args is GSAFormatter)

@@ -808,9 +808,9 @@ namespace TelroVik.UI.Controls
             g.SmoothingMode = this.SmoothingMode;
             Rectangle rect = new Rectangle(0, 0, Width, Height);
 
-            // A zero-size control has nothing to draw. This check also avoids creating a 0 x 0
-            // bitmap.
-            if (rect == Rectangle.Empty)
+            // A control without width or height has nothing to draw. This check also avoids
+            // creating a bitmap of zero width or height, which fails.
+            if (rect.Width == 0 || rect.Height == 0)
                 return;
 
             // The grid is rendered once into _backgroundBmp and reused on each paint. Redraw and

@@ -186,9 +186,9 @@ namespace TelroVik.UI.Controls
                 return;
 
             GraphicsState state = g.Save();
-            // Moves the drawing origin to the center of rect. Save/Restore keeps this shift out of
-            // later drawing on the same Graphics.
-            g.TranslateTransform((float)rect.Width / 2, (float)rect.Height / 2);
+            // Moves the drawing origin to the center of rect, as DrawRadius centres the rings.
+            // Save/Restore keeps this shift out of later drawing on the same Graphics.
+            g.TranslateTransform(rect.Left + (float)rect.Width / 2, rect.Top + (float)rect.Height / 2);
 
             SolidBrush drawBrush = new SolidBrush(Color.Green);
 

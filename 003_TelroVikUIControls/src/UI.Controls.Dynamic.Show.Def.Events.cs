@@ -1016,7 +1016,8 @@ namespace TelroVik.UI.Controls
                     xmlWriter.WriteEndElement();
                     xmlWriter.Close();
                 }
-                catch (Exception) { }
+                // A failed write leaves the file incomplete, so the caller is told.
+                catch (Exception) { throw; }
             }
         }
 

@@ -1247,8 +1247,9 @@ namespace TelroVik.UI.Controls
             double latitude = Math.Abs(firstLatLon_BottomRight.Latitude - firstLatLon_TopLeft.Latitude);
             double longitude = Math.Abs(firstLatLon_BottomRight.Longitude - firstLatLon_TopLeft.Longitude);
 
-            // Scrolling only happens while playback runs and a fix exists.
-            if (_positionList.Count > 0 && IsRunning())
+            // Scrolling only happens while a fix exists, and while playback runs or for a zoom.
+            bool zoom = zoomType != ZoomType.None;
+            if (_positionList.Count > 0 && (IsRunning() || zoom))
             {
                 double lastLat = _positionList[_positionList.Count - 1].Latitude; //Here is based on edge(NS/EW)
                 double lastLon = _positionList[_positionList.Count - 1].Longitude;
@@ -1296,7 +1297,7 @@ namespace TelroVik.UI.Controls
 
                 ScrollToPoint(latitude1, longitude1);
             }
-            if (IsRunning())
+            if (IsRunning() || zoom)
             {
                 this.Invalidate();
             }
@@ -1340,9 +1341,8 @@ namespace TelroVik.UI.Controls
 
         public void ClearPoints()
         {
-            // The menu item is enabled only while points exist (see the context-menu opening
-            // handler), so this also stops the prompt on an empty view.
-            if (!clearTheWindowToolStripMenuItem.Enabled)
+            // An empty view has nothing to clear, so it gets no prompt.
+            if (this._positionList.Count == 0)
             {
                 return;
             }

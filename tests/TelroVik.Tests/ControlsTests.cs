@@ -283,6 +283,13 @@ namespace TelroVik.Tests
                 bar.Playback = playback;
                 ((Button)bar.Controls.Find("btnPlay", true)[0]).PerformClick();
                 Assert.True(playback.IsPlaying);
+                // A bar that loads while the playback plays offers Pause and Stop.
+                PlayBackBar later = new PlayBackBar();
+                later.Playback = playback;
+                form.Controls.Add(later);
+                Assert.False(later.Controls.Find("btnPlay", true)[0].Visible);
+                Assert.True(later.Controls.Find("btnPause", true)[0].Visible);
+                Assert.True(later.Controls.Find("btnStop", true)[0].Enabled);
                 ((Button)bar.Controls.Find("btnStop", true)[0]).PerformClick();
                 Assert.False(playback.IsPlaying);
                 Assert.True(playback.IsStop);

@@ -1,7 +1,10 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Drawing;
+using System.Drawing.Printing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -145,6 +148,10 @@ namespace TelroVik.Tests
                 Hashtable points = (Hashtable)Field(sky, typeof(SkyView), "satellitePoints");
                 Assert.Single((IList)points[213]);
                 Assert.Equal(2, ((IList)points[201]).Count);
+                // A later GSA from 200 lists 201 alone (with a GPS one): 202, seen twice since, is not used.
+                Feed(new BaseView[] { cno, sky }, "$GPGSA,A,3,201,,,,,,,,,,,,2.5,1.3,2.1*07", "$GPGSA,A,3,05,,,,,,,,,,,,2.5,1.3,2.1*31",
+                    "$GPGSV,1,1,01,202,30,090,40*76", "$GPGSA,A,3,05,,,,,,,,,,,,2.5,1.3,2.1*31", "$GPGSV,1,1,01,202,30,090,40*76");
+                Assert.False(((CNoCollection)Field(cno, typeof(CNoSignalView), "cnoCollection")).Find(202).InUsed);
             }
         }
 
@@ -189,6 +196,189 @@ namespace TelroVik.Tests
                 Feed(new BaseView[] { chart }, "$GPVTG,054.7,T,034.4,M,004.3,N,008.0,K*44", "$GPVTG,054.7,T,034.4,M,005.4,N,010.0,K*4B");
                 Bitmap bmp = Draw(chart);
                 Assert.Contains(Color.Lime.ToArgb(), new[] { 0, 1 }.SelectMany(x => Enumerable.Range(18, 4).Select(y => bmp.GetPixel(x, y).ToArgb())));
+            }
+        }
+
+        [Fact]
+        public void BinaryOutputViewSelectsTheMessageThatTrimmedTheText()
+        {
+            GlobalType.DataType = DataType.Binary;
+            BinaryOutputView binary = new BinaryOutputView();
+            BinaryDataRichTextBox box = (BinaryDataRichTextBox)Field(binary, typeof(BinaryOutputView), "binaryTextBox");
+            // The satellite frame of the log, 61 bytes.
+            byte[] frame = File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "views.bin")).Skip(112).ToArray();
+            using (Show(binary))
+            {
+                binary.Start();
+                // Frames come until the view holds over 300 lines; the oldest go before the next one is shown.
+                while (box.Lines.Length <= 300)
+                {
+                    Feed(new BaseView[] { binary }, BinaryParser.Decode(frame));
+                }
+                object last = BinaryParser.Decode(frame);
+                Feed(new BaseView[] { binary }, last);
+                box.CurrentCharIndexChanged(box, new CharIndexArgs(box.TextLength - 3, false));
+                Assert.Same(last, ((IList)Field(binary, typeof(BinaryOutputView), "selectedinaryFormatterBaseList")).Cast<object>().Single());
+            }
+        }
+
+        [Fact]
+        public void NumericAltitudeViewDrawsTheDotWhereTheCultureWritesAComma()
+        {
+            GlobalType.DataType = DataType.NMEA;
+            NumericAltitudeView altitude = new NumericAltitudeView();
+            Bitmap digits = new Bitmap(100, 20), dot = new Bitmap(10, 20);
+            Graphics.FromImage(digits).Clear(Color.Red);
+            Graphics.FromImage(dot).Clear(Color.Blue);
+            altitude.NumberBitmap = digits;
+            altitude.DotBitmap = dot;
+            altitude.Size = new Size(300, 100);
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            using (Show(altitude))
+            {
+                Feed(new BaseView[] { altitude }, "$GPGGA,123519,4807.038,N,01131.000,E,1,08,0.9,545.4,M,46.9,M,,*47");
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                try
+                {
+                    Assert.Contains(Color.Blue.ToArgb(), Pixels(Draw(altitude)));
+                }
+                finally
+                {
+                    Thread.CurrentThread.CurrentCulture = culture;
+                }
+            }
+        }
+
+        [Fact]
+        public void PausedSignalViewKeepsItsRowsWhileWholeCyclesArrive()
+        {
+            GlobalType.DataType = DataType.NMEA;
+            SignalView signal = new SignalView();
+            SignalListBox list = (SignalListBox)Field(signal, typeof(SignalView), "signalListBox");
+            using (Show(signal))
+            {
+                signal.Start();
+                Feed(new BaseView[] { signal }, "$GPGSV,1,1,01,05,45,045,40*49");
+                signal.Pause();
+                Feed(new BaseView[] { signal }, "$GPGSV,1,1,01,05,45,045,40*49", "$GPGSV,1,1,01,05,45,045,40*49");
+                Assert.Equal(1, list.Items.Count);
+            }
+        }
+
+        [Fact]
+        public void StaticShowViewPrintsItsPointsInTheMiddleOfItsRings()
+        {
+            GlobalType.DataType = DataType.NMEA;
+            StaticShowView stat = new StaticShowView();
+            Bitmap page = new Bitmap(400, 500);
+            using (Show(stat))
+            {
+                // Two fixes at the origin: the latest is marked red at the centre of the rings.
+                Feed(new BaseView[] { stat }, "$GPGGA,123519,4807.038,N,01131.000,E,1,08,0.9,545.4,M,46.9,M,,*47",
+                    "$GPGGA,123520,4807.038,N,01131.000,E,1,08,0.9,545.4,M,46.9,M,,*4D");
+                using (Graphics g = Graphics.FromImage(page))
+                {
+                    g.Clear(Color.White);
+                    typeof(StaticShowView).GetMethod("OnPrintPage", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(stat,
+                        new object[] { null, new PrintPageEventArgs(g, new Rectangle(50, 50, 300, 400), new Rectangle(0, 0, 400, 500), null) });
+                }
+            }
+            Assert.Equal(Color.Red.ToArgb(), page.GetPixel(50 + 150 + 3, 50 + 200).ToArgb());
+        }
+
+        [Fact]
+        public void SkyViewOfNoWidthPaintsNothing()
+        {
+            SkyView sky = new SkyView();
+            using (Show(sky))
+            {
+                sky.Size = new Size(0, 100);
+                using (Bitmap bmp = new Bitmap(10, 100))
+                using (Graphics g = Graphics.FromImage(bmp))
+                {
+                    typeof(SkyView).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(sky,
+                        new object[] { new PaintEventArgs(g, new Rectangle(0, 0, 10, 100)) });
+                }
+            }
+        }
+
+        /// <summary>
+        /// The map while playback is paused: a zoom keeps the fix in the middle, Clear the window
+        /// clears it (its menu was last opened on the empty map), and Save reports the empty map.
+        /// </summary>
+        [Fact]
+        public void DynamicShowViewZoomsClearsAndSavesWhilePaused()
+        {
+            GlobalType.DataType = DataType.NMEA;
+            DynamicShowView dynamic = new DynamicShowView();
+            string file = Path.GetTempFileName();
+            using (Show(dynamic))
+            {
+                dynamic.Size = new Size(400, 300);
+                ContextMenuStrip menu = (ContextMenuStrip)Field(dynamic, typeof(DynamicShowView), "dynamicShowCcontextMenu");
+                typeof(DynamicShowView).GetMethod("dynamicShowCcontextMenu_Opening", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dynamic, new object[] { menu, new CancelEventArgs() });
+                dynamic.Start();
+                Feed(new BaseView[] { dynamic }, "$GPGGA,123519,4807.038,N,01131.000,E,1,08,0.9,545.4,M,46.9,M,,*47", "$GPGSV,1,1,01,05,45,045,40*49");
+                dynamic.Pause();
+                dynamic.ZoomIn(dynamic.ZoomDelta);
+                Assert.NotEqual(dynamic.BackColor.ToArgb(), Draw(dynamic).GetPixel(200, 150).ToArgb());
+
+                // The warning is answered OK.
+                System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer();
+                answer.Interval = 200;
+                answer.Tick += (s, e) =>
+                {
+                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
+                    {
+                        box.DialogResult = DialogResult.OK;
+                    }
+                };
+                answer.Start();
+                dynamic.ClearPoints();
+                answer.Stop();
+                Assert.True(dynamic.IsEmpty);
+
+                Assert.ThrowsAny<Exception>(() => dynamic.SaveData(file));
+            }
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void NavDebugViewLeavesOutTheLevelsOutsideItsFilter()
+        {
+            GlobalType.DataType = DataType.NMEA;
+            NavDebugView view = new NavDebugView();
+            ListView list = (ListView)Field(view, typeof(NavDebugView), "containerListView");
+            using (Show(view))
+            {
+                // The entry is of level 2, Normal.
+                view.LevelFilter = new List<int> { 1, 3, 4 };
+                view.Start();
+                Feed(new BaseView[] { view }, "$PNAWS,DBG,123519,01020304,first info*47");
+                Assert.Equal(0, list.Items.Count);
+                view.LevelFilter = new List<int> { 2 };
+                Feed(new BaseView[] { view }, "$PNAWS,DBG,123519,01020304,first info*47");
+                Assert.Equal(1, list.Items.Count);
+                view.Stop();
+            }
+            string dir = Path.Combine(Path.GetDirectoryName(typeof(NavDebugView).Assembly.Location), "NavDebugData");
+            string log = Directory.GetFiles(dir).OrderBy(File.GetLastWriteTime).Last();
+            string[] rows = File.ReadAllLines(log);
+            File.Delete(log);
+            Assert.Single(rows);
+        }
+
+        [Fact]
+        public void NmeaOutputViewKeepsItsLimitWhenTheSameSentenceRepeats()
+        {
+            GlobalType.DataType = DataType.NMEA;
+            NMEAOutputView nmea = new NMEAOutputView();
+            using (Show(nmea))
+            {
+                nmea.Start();
+                Feed(new BaseView[] { nmea }, Enumerable.Repeat("$GPGGA,123519,4807.038,N,01131.000,E,1,08,0.9,545.4,M,46.9,M,,*47", 300).ToArray());
+                // At 300 sentences the oldest 100 go.
+                Assert.Equal(200, nmea.TextBox.Text.Split('\n').Count(line => line.Length > 0));
             }
         }
 
